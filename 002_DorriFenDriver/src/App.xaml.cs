@@ -18,6 +18,8 @@ using Microsoft.AppCenter;
 using Syncfusion.Licensing;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
+using DorriFen.Driver.ViewModels;
+using DorriFen.Driver.Views;
 
 namespace DorriFen.Driver
 {
@@ -76,6 +78,25 @@ namespace DorriFen.Driver
             }
             // Runs after the properties are saved, so the start page sees the persisted key.
             await NavigationService.NavigateAsync("MainPage");
+        }
+
+        /// <summary>
+        /// Registers the static helpers above for the interfaces the view models ask for, and every
+        /// page with its view model for navigation by class name.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterInstance<IXFGeolocator>(geolocator);
+            containerRegistry.RegisterInstance<IFileReader>(fileReader);
+            containerRegistry.RegisterInstance<IRestService>(restServices);
+            containerRegistry.RegisterInstance<IMediaHelper>(mediaHelper);
+            containerRegistry.RegisterInstance<IDeviceOrientation>(deviceOrientation);
+
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
+            containerRegistry.RegisterForNavigation<SignInPage, SignInPageViewModel>();
+            containerRegistry.RegisterForNavigation<MyMasterDetailPage, MyMasterDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<GetAddressPage, GetAddressPageViewModel>();
         }
 
         protected override void OnStart()

@@ -8,7 +8,7 @@ namespace DorriFen.Driver
     /// <summary>
     /// Inverts a bool for bindings. Null counts as false, so it yields true.
     /// </summary>
-    public class BooleanConverter : IValueConverter
+    public class BooleanConverter : IValueConverter, Xamarin.Forms.Xaml.IMarkupExtension
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -25,5 +25,7 @@ namespace DorriFen.Driver
         {
             return true;
         }
+
+        public object ProvideValue(IServiceProvider serviceProvider) => this;
     }
 }

@@ -151,7 +151,7 @@ namespace DorriFen.Driver
         #endregion
 
         #region OSM
-        public static readonly string OSM_URL = "http://203.0.113.10";
+        public static readonly string OSM_URL = System.Environment.GetEnvironmentVariable("DORRIFEN_OSM_URL") ?? "http://203.0.113.10";
         public static readonly string OSM_ROOT_URL = OSM_URL + "/api/v1";
         public static readonly string OSM_USERNAME = "osm_user";
         public static readonly string OSM_PASSWORD = @"YOUR_OSM_PASSWORD";
@@ -192,12 +192,12 @@ namespace DorriFen.Driver
             }
             App.Log($"{env} - URL: {URL} PORT: {PORT} ROOT URL: {ROOT_URL} FAYE URL: {FAYE_URL}");
         }
-        public static string URL = URL_PRODUCTION;
+        public static string URL = System.Environment.GetEnvironmentVariable("DORRIFEN_URL") ?? URL_PRODUCTION;
         public static string PORT = PORT_PRODUCTION;
         public static string ROOT = URL;
         public static string ROOT_URL = ROOT + "/v1";
 
-        public static string FAYE_URL = FAYE_PRODUCTION_URL;
+        public static string FAYE_URL = System.Environment.GetEnvironmentVariable("DORRIFEN_FAYE_URL") ?? FAYE_PRODUCTION_URL;
 
         //for driver params
         public static readonly string FORDRIVER_PARAMS = "for_driver=1";

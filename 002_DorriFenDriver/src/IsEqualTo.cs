@@ -8,7 +8,7 @@ namespace DorriFen.Driver
     /// <summary>
     /// True only when value and parameter are both non-null and their strings are equal.
     /// </summary>
-    public class IsEqualTo : IValueConverter
+    public class IsEqualTo : IValueConverter, Xamarin.Forms.Xaml.IMarkupExtension
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -32,5 +32,7 @@ namespace DorriFen.Driver
         {
             return null;
         }
+
+        public object ProvideValue(IServiceProvider serviceProvider) => this;
     }
 }

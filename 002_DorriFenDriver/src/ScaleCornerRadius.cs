@@ -4,6 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace DorriFen.Driver
 {
+    [ContentProperty("Value")]
     public class ScaleCornerRadius : IMarkupExtension
     {
         CornerRadius _Value;

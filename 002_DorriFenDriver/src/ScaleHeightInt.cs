@@ -4,6 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace DorriFen.Driver
 {
+    [ContentProperty("Value")]
     public class ScaleHeightInt : IMarkupExtension
     {
         public int? Value { get; set; } = null as int?;

@@ -4,6 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace DorriFen.Driver
 {
+    [ContentProperty("Value")]
     public class ScaleWidthFloat : IMarkupExtension
     {
         public float? Value { get; set; } = null as float?;

@@ -4,6 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace DorriFen.Driver
 {
+    [ContentProperty("Value")]
     public class ScaleWidthInt : IMarkupExtension
     {
         public int? Value { get; set; } = null as int?;

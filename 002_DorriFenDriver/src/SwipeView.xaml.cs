@@ -2,10 +2,8 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using DorriFen.Driver.Views.ChatPopups;
 using DorriFen.Driver.Models;
 
-using DorriFen.Driver.Models.FB_Models;
 
 namespace DorriFen.Driver
 {

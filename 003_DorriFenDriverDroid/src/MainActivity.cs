@@ -13,7 +13,6 @@ using Android.Widget;
 using CarouselView.FormsPlugin.Android;
 using FFImageLoading.Forms.Platform;
 using MapBox.Android;
-using Plugin.CurrentActivity;
 using Plugin.DeviceOrientation;
 using Plugin.DeviceOrientation.Abstractions;
 using Plugin.FirebasePushNotification;

@@ -8,7 +8,6 @@ using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
 using DorriFen.Driver.DependencyServices;
-using DorriFen.Driver.Models.Pusher;
 
 using DorriFen.Driver.Models.Rest;
 using Xamarin.Forms;

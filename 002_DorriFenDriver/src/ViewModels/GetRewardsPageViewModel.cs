@@ -6,14 +6,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Plugin.DeviceOrientation.Abstractions;
-using PCLStorage;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
 using DorriFen.Driver.DependencyServices;
 using DorriFen.Driver.Helpers.DeviceOrientation;
 using DorriFen.Driver.Models;
-using DorriFen.Driver.Services;
 using SkiaSharp;
 using Xamarin.Forms;
 
@@ -710,7 +708,7 @@ namespace DorriFen.Driver.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             App.Log("Navigated to", "OnNavigatedTo");
-            _statusStyle.SetStatusStyle(Xamarin.Forms.StatusBarStyle.DarkContent);
+            _statusStyle.SetStatusStyle((int)StatusMode.Dark);
 
             base.OnNavigatedTo(parameters);
 

@@ -4,8 +4,6 @@ using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
 using DorriFen.Driver.Helpers;
-using DorriFen.Driver.Localization;
-using DorriFen.Driver.Services;
 using Xamarin.Forms;
 
 namespace DorriFen.Driver.ViewModels

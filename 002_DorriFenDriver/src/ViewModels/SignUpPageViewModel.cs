@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
-using DorriFen.Driver.Services;
 using Xamarin.Forms;
 
 namespace DorriFen.Driver.ViewModels

@@ -1,7 +1,5 @@
-using PCLStorage;
 using Prism.Mvvm;
 using Prism.Navigation;
-using DorriFen.Driver.Services;
 
 namespace DorriFen.Driver.ViewModels
 {

@@ -1,4 +1,3 @@
-using DorriFen.Enums;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

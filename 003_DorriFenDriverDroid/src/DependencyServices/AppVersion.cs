@@ -1,8 +1,6 @@
 using DorriFen.Driver.DependencyServices;
 using DorriFen.Driver.Droid.DependencyServices;
 using Android.Content;
-using Android.Support.V4.App;
-using Android.Net.Wifi;
 using Android.Graphics;
 using Android.Widget;
 using Xamarin.Forms;

@@ -6,7 +6,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
-using Android.Hardware;
 using DorriFen.Driver.Droid.DependencyServices;
 using DorriFen.Driver.DependencyServices;
 

@@ -1,0 +1,8 @@
+namespace MapBox.Enumerations
+{
+    public enum PinType
+    {
+        PEOPLE,
+        DRIVER
+    }
+}

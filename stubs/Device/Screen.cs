@@ -1,0 +1,209 @@
+// Stand-in for the phone's screen: prints what the app shows and finds what a finger taps or types into.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Rg.Plugins.Popup.Services;
+using Syncfusion.ListView.XForms;
+using Xamarin.Forms;
+
+namespace DorriFen.Device
+{
+    public static class Screen
+    {
+        /// <summary>The page on top: the last popup, else the visible page of the main page.</summary>
+        public static Page TopPage
+        {
+            get
+            {
+                var popups = PopupNavigation.Instance.PopupStack;
+                return popups.Count > 0 ? popups[popups.Count - 1] : Visible(Application.Current?.MainPage);
+            }
+        }
+
+        public static Page Visible(Page page)
+        {
+            switch (page)
+            {
+                case MasterDetailPage md:
+                    return md.IsPresented ? md.Master : Visible(md.Detail);
+                case NavigationPage nav:
+                    return Visible(nav.CurrentPage);
+                default:
+                    return page;
+            }
+        }
+
+        public static string Print(IEnumerable<string> alerts)
+        {
+            var text = new StringBuilder();
+            var main = Visible(Application.Current?.MainPage);
+            if (main != null)
+            {
+                Write(main, text);
+            }
+            foreach (var popup in PopupNavigation.Instance.PopupStack)
+            {
+                text.AppendLine("--- popup ---");
+                Write(popup, text);
+            }
+            foreach (var alert in alerts)
+            {
+                text.AppendLine("--- alert ---").AppendLine(alert);
+            }
+            return text.ToString();
+        }
+
+        static void Write(Page page, StringBuilder text)
+        {
+            var title = page.GetType().GetProperty("PageTitle")?.GetValue(page) as string;
+            text.AppendLine($"== {page.GetType().Name}: {(string.IsNullOrEmpty(title) ? page.Title : title)}");
+            foreach (var element in Shown(page))
+            {
+                var line = Describe(element);
+                if (line != null)
+                {
+                    text.AppendLine(line);
+                }
+            }
+        }
+
+        static string Describe(Element element)
+        {
+            switch (element)
+            {
+                case Entry entry:
+                    var shown = string.IsNullOrEmpty(entry.Text) ? $"[{entry.Placeholder}]" : entry.IsPassword ? new string('*', entry.Text.Length) : entry.Text;
+                    return $"entry {entry.StyleId}: {shown}";
+                case Button button:
+                    return string.IsNullOrEmpty(button.Text) ? $"button {button.StyleId}: {Source(button.ImageSource)}" : $"[ {button.Text} ]";
+                case Label label when !string.IsNullOrEmpty(label.Text):
+                    return label.Text;
+                case Image image when image.Source != null:
+                    return $"image: {Source(image.Source)}";
+                case ImageButton imageButton:
+                    return $"image button: {Source(imageButton.Source)}";
+                default:
+                    return null;
+            }
+        }
+
+        public static string Source(ImageSource source)
+        {
+            switch (source)
+            {
+                case FileImageSource file:
+                    return file.File;
+                case UriImageSource uri:
+                    return uri.Uri?.ToString();
+                default:
+                    return source?.ToString();
+            }
+        }
+
+        /// <summary>Every visible element of the page, in tree order, list rows included.</summary>
+        public static IEnumerable<Element> Shown(Element root)
+        {
+            if (root is VisualElement visual && !visual.IsVisible)
+            {
+                yield break;
+            }
+            yield return root;
+            var children = root is MasterDetailPage || root is NavigationPage
+                ? Enumerable.Empty<Element>()
+                : ((IElementController)root).LogicalChildren;
+            foreach (var child in children.ToList())
+            {
+                foreach (var element in Shown(child))
+                {
+                    yield return element;
+                }
+            }
+        }
+
+        public static Element Find(Page page, string text)
+        {
+            return Shown(page).FirstOrDefault(e => Matches(e, text));
+        }
+
+        static bool Matches(Element element, string text)
+        {
+            if (element.StyleId == text || element.AutomationId == text)
+            {
+                return true;
+            }
+            switch (element)
+            {
+                case Button button:
+                    return button.Text == text || Source(button.ImageSource) == text;
+                case Label label:
+                    return label.Text == text;
+                case Image image:
+                    return Source(image.Source) == text;
+                case ImageButton imageButton:
+                    return Source(imageButton.Source) == text;
+                case Entry entry:
+                    return entry.Placeholder == text;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>Taps the element: a button clicks, a list row is tapped, anything else fires the
+        /// tap gestures of itself or its nearest parent that has one.</summary>
+        public static bool Tap(Page page, string text)
+        {
+            foreach (var list in Shown(page).OfType<SfListView>())
+            {
+                var item = list.ItemsSource?.Cast<object>().FirstOrDefault(i => i?.ToString() == text || RowText(list, i).Contains(text));
+                if (item != null)
+                {
+                    list.TapItem(item);
+                    return true;
+                }
+            }
+            var element = Find(page, text);
+            switch (element)
+            {
+                case null:
+                    return false;
+                case Button button:
+                    button.SendClicked();
+                    return true;
+                case ImageButton imageButton:
+                    ((IButtonController)imageButton).SendClicked();
+                    return true;
+            }
+            for (var view = element as View ?? element.Parent as View; view != null; view = view.Parent as View)
+            {
+                var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+                if (taps.Count > 0)
+                {
+                    taps.ForEach(t => t.SendTapped(view));
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        static List<string> RowText(SfListView list, object item)
+        {
+            return Shown(list).Where(e => e.BindingContext == item).Select(Describe).Where(t => t != null).ToList();
+        }
+
+        public static bool Type(Page page, string name, string text)
+        {
+            var entry = Shown(page).OfType<Entry>().FirstOrDefault(e => e.StyleId == name || e.Placeholder == name);
+            if (entry == null)
+            {
+                return false;
+            }
+            // What the platform does when a finger puts focus into the field and later moves it away.
+            var focus = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+            ((IVisualElementController)entry).SetValueFromRenderer(focus, true);
+            entry.Text = text;
+            ((IVisualElementController)entry).SetValueFromRenderer(focus, false);
+            return true;
+        }
+    }
+}
