@@ -97,6 +97,21 @@ namespace DorriFen.Driver
             containerRegistry.RegisterForNavigation<SignInPage, SignInPageViewModel>();
             containerRegistry.RegisterForNavigation<MyMasterDetailPage, MyMasterDetailPageViewModel>();
             containerRegistry.RegisterForNavigation<GetAddressPage, GetAddressPageViewModel>();
+            containerRegistry.RegisterForNavigation<SignUpPage, SignUpPageViewModel>();
+            containerRegistry.RegisterForNavigation<ProfilePage, ProfilePageViewModel>();
+            containerRegistry.RegisterForNavigation<ChangePasswordPage, ChangePasswordPageViewModel>();
+            containerRegistry.RegisterForNavigation<WalletPage, WalletPageViewModel>();
+            containerRegistry.RegisterForNavigation<AdsTypeSelectionPage, AdsTypeSelectionPageViewModel>();
+            containerRegistry.RegisterForNavigation<GetRewardsPage, GetRewardsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Interaction2Page, Interaction2PageViewModel>();
+            containerRegistry.RegisterForNavigation<ChangePasswordMessagePopupPage, ChangePasswordMessagePopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<VoucherConfirmationPopupPage, VoucherConfirmationPopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<VoucherMessagePopupPage, VoucherMessagePopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<VoucherNotificationPopupPage, VoucherNotificationPopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<VoucherMaxMessagePopupPage>();
+            containerRegistry.RegisterForNavigation<NotificationPopupPage, NotificationPopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<AdsDescriptionPopupPage, AdsDescriptionPopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<WatchAdSuccessfulPopupPage, WatchAdSuccessfulPopupPageViewModel>();
         }
 
         protected override void OnStart()

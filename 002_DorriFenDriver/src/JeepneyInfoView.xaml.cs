@@ -32,10 +32,10 @@ namespace DorriFen.Driver
 				var animation = new Animation();
 				// The photo grows over the first 70% (about 210 of 300 ms), the spacer over the
 				// last 30%.
-				animation.Add(start: 0.7, end: 1.0, animation: new Animation(
+				animation.Add(0.7, 1.0, new Animation(
 										v => view.bottomView.HeightRequest = v,
 										0, ScaleCS.ScaleHeight(55)));
-				animation.Add(start: 0, end: 0.7, animation: new Animation(
+				animation.Add(0, 0.7, new Animation(
 										v => view.jeepImage.HeightRequest = v,
 										0, ScaleCS.ScaleHeight(186)));
 				// Both branches commit under "ViewAnimation", so a new toggle aborts the running

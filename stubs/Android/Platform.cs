@@ -306,10 +306,6 @@ namespace Xamarin.Forms.Platform.Android
             application.DescendantAdded += OnDescendantAdded;
             application.DescendantRemoved += OnDescendantRemoved;
             application.PropertyChanged += OnApplicationPropertyChanged;
-            foreach (var element in application.Descendants())
-            {
-                Add(element);
-            }
             OnMainPageChanged(null);
         }
 
@@ -334,6 +330,35 @@ namespace Xamarin.Forms.Platform.Android
             _application = null;
         }
 
+        public static void AddPopup(Page page)
+        {
+            AddTree(page);
+            page.Layout(ScreenBounds());
+        }
+
+        public static void RemovePopup(Page page)
+        {
+            RemoveTree(page);
+        }
+
+        static void AddTree(Element root)
+        {
+            Add(root);
+            foreach (var element in root.Descendants())
+            {
+                Add(element);
+            }
+        }
+
+        static void RemoveTree(Element root)
+        {
+            Remove(root);
+            foreach (var element in root.Descendants())
+            {
+                Remove(element);
+            }
+        }
+
         public static IVisualElementRenderer GetRenderer(VisualElement element)
         {
             return element != null && _renderers.TryGetValue(element, out var renderer) ? renderer : null;
@@ -343,6 +368,10 @@ namespace Xamarin.Forms.Platform.Android
         {
             (Device.Info as HeadlessDeviceInfo)?.ScreenChanged();
             LayoutMainPage();
+            foreach (var popup in global::Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack)
+            {
+                popup.Layout(ScreenBounds());
+            }
         }
 
         static void OnDescendantAdded(object sender, ElementEventArgs e)
@@ -352,7 +381,17 @@ namespace Xamarin.Forms.Platform.Android
 
         static void OnDescendantRemoved(object sender, ElementEventArgs e)
         {
-            if (e.Element is VisualElement element && _renderers.Remove(element, out var renderer))
+            Remove(e.Element);
+        }
+
+        static void Remove(Element element)
+        {
+            if (!(element is VisualElement visual))
+            {
+                return;
+            }
+            visual.IsPlatformEnabled = false;
+            if (_renderers.Remove(visual, out var renderer))
             {
                 renderer.Dispose();
             }
@@ -373,10 +412,12 @@ namespace Xamarin.Forms.Platform.Android
             if (old != null)
             {
                 old.MeasureInvalidated -= OnMeasureInvalidated;
+                RemoveTree(old);
             }
             _mainPage = _application.MainPage;
             if (_mainPage != null)
             {
+                AddTree(_mainPage);
                 _mainPage.MeasureInvalidated += OnMeasureInvalidated;
                 LayoutMainPage();
             }
@@ -401,6 +442,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 return;
             }
+            visual.IsPlatformEnabled = true;
             var type = Registrar.Registered.GetHandlerTypeForObject(visual);
             if (type == null || !typeof(IVisualElementRenderer).IsAssignableFrom(type))
             {
@@ -412,6 +454,14 @@ namespace Xamarin.Forms.Platform.Android
             renderer.View.AttachToWindow();
         }
 
+        static Rectangle ScreenBounds()
+        {
+            var resources = ActivityHost.Resources;
+            double density = resources.DisplayMetrics.Density;
+            double statusBar = resources.GetDimensionPixelSize(resources.GetIdentifier("status_bar_height", "dimen", "android")) / density;
+            return new Rectangle(0, 0, resources.DisplayMetrics.WidthPixels / density, resources.DisplayMetrics.HeightPixels / density - statusBar);
+        }
+
         // The main page fills the screen below the status bar.
         static void LayoutMainPage()
         {
@@ -420,10 +470,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 return;
             }
-            var resources = ActivityHost.Resources;
-            double density = resources.DisplayMetrics.Density;
-            double statusBar = resources.GetDimensionPixelSize(resources.GetIdentifier("status_bar_height", "dimen", "android")) / density;
-            var bounds = new Rectangle(0, 0, resources.DisplayMetrics.WidthPixels / density, resources.DisplayMetrics.HeightPixels / density - statusBar);
+            var bounds = ScreenBounds();
             if (page.Bounds != bounds)
             {
                 page.Layout(bounds);
@@ -436,6 +483,7 @@ namespace Xamarin.Forms.Platform.Android
     }
 }
 
+#pragma warning disable CS0618 // MasterDetailPage is what the app's renderer targets
 namespace Xamarin.Forms.Platform.Android.AppCompat
 {
     // The drawer of a MasterDetailPage: the detail container is added first, the master (drawer) container second.
@@ -447,7 +495,6 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
             DrawerClosed += (s, e) => SetPresented(false);
         }
 
-#pragma warning disable CS0618
         public MasterDetailPage Element { get; private set; }
 
         VisualElement IVisualElementRenderer.Element => Element;
@@ -470,7 +517,6 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
             Element.PropertyChanged += OnElementPropertyChanged;
             UpdatePresented();
         }
-#pragma warning restore CS0618
 
         void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {

@@ -75,8 +75,10 @@ namespace DorriFen.Device
                 case Entry entry:
                     var shown = string.IsNullOrEmpty(entry.Text) ? $"[{entry.Placeholder}]" : entry.IsPassword ? new string('*', entry.Text.Length) : entry.Text;
                     return $"entry {entry.StyleId}: {shown}";
-                case Button button:
-                    return string.IsNullOrEmpty(button.Text) ? $"button {button.StyleId}: {Source(button.ImageSource)}" : $"[ {button.Text} ]";
+                case Button button when !string.IsNullOrEmpty(button.Text):
+                    return $"[ {button.Text} ]";
+                case Button button when button.ImageSource != null:
+                    return $"button: {Source(button.ImageSource)}";
                 case Label label when !string.IsNullOrEmpty(label.Text):
                     return label.Text;
                 case Image image when image.Source != null:

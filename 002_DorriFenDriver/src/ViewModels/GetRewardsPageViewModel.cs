@@ -96,6 +96,10 @@ namespace DorriFen.Driver.ViewModels
             }
         }
 
+        // Set by the page when it is opened with a list of unpaid rewards.
+        public bool IsUnpaid { get; set; }
+        public System.Collections.Generic.List<UnpaidReward> RewardsList { get; set; }
+
         private AdsModel _selectedItem;
         public AdsModel selectedItem
         {
@@ -670,7 +674,7 @@ namespace DorriFen.Driver.ViewModels
             nnavigationParameters.Add("advertisement", obj);
             INavigationParameters navigationParameters = nnavigationParameters;
 
-            await _navigationService.NavigateAsync("AdDescriptionPopupPage", navigationParameters);
+            await _navigationService.NavigateAsync("AdsDescriptionPopupPage", navigationParameters);
         }
 
         private async void OnAdsSuccessOkayEvent(AdsModel model)

@@ -162,7 +162,7 @@ namespace DorriFen.Driver.Views
             Grid.SetColumnSpan(list, 2);
             list.SetValue(SfListView.IsScrollBarVisibleProperty, false);
             list.SetBinding(SfListView.ItemsSourceProperty, new Binding("vouchers"));
-            list.SetBinding(Layout.PaddingProperty, Scale("thickness=0,0,0,5"));
+            list.SetBinding(Xamarin.Forms.Layout.PaddingProperty, Scale("thickness=0,0,0,5"));
             list.SetBinding(SfListView.ItemSizeProperty, Scale("height=95"));
             list.SetValue(SfListView.SelectionBackgroundColorProperty, Color.Transparent);
             list.HeaderSize = (double)((IMarkupExtension)new ScaleHeightDouble { Value = 15d }).ProvideValue(null);
@@ -762,6 +762,34 @@ namespace DorriFen.Driver.Views
             if (Resources != null && Resources.TryGetValue(key, out object value))
                 return (Style)value;
             return (Style)Application.Current.Resources[key];
+        }
+
+        /// <summary>
+        /// The voucher list's header: the see-through placeholder.
+        /// </summary>
+        class VoucherHeaderTemplate
+        {
+            public WalletPage root;
+            public object[] parentValues;
+
+            public object LoadDataTemplate()
+            {
+                return root.CreateTransparentTemplate().CreateContent();
+            }
+        }
+
+        /// <summary>
+        /// The voucher list's row: one voucher cell.
+        /// </summary>
+        class VoucherItemTemplate
+        {
+            public WalletPage root;
+            public object[] parentValues;
+
+            public object LoadDataTemplate()
+            {
+                return root.CreateVoucherItem();
+            }
         }
     }
 }
