@@ -118,7 +118,7 @@ namespace DorriFen.Device
             switch (dialog)
             {
                 case AlertArguments alert:
-                    return $"{alert.Title}\n{alert.Message}\n[ {alert.Accept} ] [ {alert.Cancel} ]";
+                    return $"{alert.Title}\n{alert.Message}\n" + string.Join(" ", new[] { alert.Accept, alert.Cancel }.Where(b => b != null).Select(b => $"[ {b} ]"));
                 case ActionSheetArguments sheet:
                     return $"{sheet.Title}\n" + string.Join(" ", sheet.Buttons.Concat(new[] { sheet.Destruction, sheet.Cancel }).Where(b => b != null).Select(b => $"[ {b} ]"));
                 default:

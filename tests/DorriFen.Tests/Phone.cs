@@ -14,18 +14,17 @@ namespace DorriFen.Tests
 {
     public sealed class Phone : IDisposable
     {
-        public static readonly WebApplication Server = StartServer();
+        public static readonly WebApplication Server;
 
         public readonly string DataFolder;
 
-        static WebApplication StartServer()
+        static Phone()
         {
-            var server = Rest.Start("http://127.0.0.1:0");
-            var url = server.Urls.First();
+            Server = Rest.Start("http://127.0.0.1:0");
+            var url = Server.Urls.First();
             Environment.SetEnvironmentVariable("DORRIFEN_URL", url);
             Environment.SetEnvironmentVariable("DORRIFEN_OSM_URL", url);
             Environment.SetEnvironmentVariable("DORRIFEN_FAYE_URL", url.Replace("http", "ws") + "/faye");
-            return server;
         }
 
         public Phone(string dataFolder = null)
