@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using Android.Content;
 using Android.Views;
+using DorriFen.Driver;
 using DorriFen.Driver.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

@@ -3,6 +3,7 @@ using Android.Content;
 using Android.Support.V4.Widget;
 using Android.Views;
 using Android.Widget;
+using Android.Support.V4.View;
 using DorriFen.Driver.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;

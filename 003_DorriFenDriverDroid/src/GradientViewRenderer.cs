@@ -4,6 +4,7 @@ using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Widget;
+using DorriFen.Driver;
 using DorriFen.Driver.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

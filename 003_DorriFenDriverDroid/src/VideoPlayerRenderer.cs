@@ -5,6 +5,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using DorriFen.Driver;
 using DorriFen.Driver.Droid;
 using System;
 using System.ComponentModel;

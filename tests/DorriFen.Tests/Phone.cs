@@ -2,10 +2,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Android.App;
 using DorriFen.Device;
+using DorriFen.Driver.Views;
 using DorriFen.Server;
 using Microsoft.AspNetCore.Builder;
+using Plugin.DeviceOrientation;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -35,12 +38,24 @@ namespace DorriFen.Tests
 
         public string Do(string command) => Program.Do(command);
 
+        /// <summary>Signs in the first seeded driver with this password; returns the screen once the map or an alert shows.</summary>
+        public string SignIn(string password)
+        {
+            Do("type phoneNumberEntry 09171234567");
+            Do("type passwordEntry " + password);
+            Do("tap SIGN IN");
+            MainLoop.RunUntil(() => Screen.TopPage is GetAddressPage || ActivityHost.Dialogs.Count > 0, TimeSpan.FromSeconds(10));
+            return Do("screen");
+        }
+
         public void Dispose()
         {
             if (ActivityHost.IsRunning)
             {
                 ActivityHost.Quit();
             }
+            // The process ends with the app: the next boot starts with no orientation listeners.
+            typeof(CrossDeviceOrientation).GetField("OrientationChanged", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(CrossDeviceOrientation.Current, null);
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-using Android.App;
 using DorriFen.Device;
 using DorriFen.Driver;
 using DorriFen.Driver.Views;
@@ -9,15 +7,6 @@ namespace DorriFen.Tests
 {
     public class SignInTests
     {
-        static string SignIn(Phone phone, string password)
-        {
-            phone.Do("type phoneNumberEntry 09171234567");
-            phone.Do("type passwordEntry " + password);
-            phone.Do("tap SIGN IN");
-            MainLoop.RunUntil(() => Screen.TopPage is GetAddressPage || ActivityHost.Dialogs.Count > 0, TimeSpan.FromSeconds(10));
-            return phone.Do("screen");
-        }
-
         [Fact]
         public void DriverSignsInReachesTheMapAndStaysSignedIn()
         {
@@ -25,7 +14,7 @@ namespace DorriFen.Tests
             using (var phone = new Phone())
             {
                 data = phone.DataFolder;
-                SignIn(phone, "driver123");
+                phone.SignIn("driver123");
                 Assert.IsType<GetAddressPage>(Screen.TopPage);
                 Assert.True(DataClass.GetInstance.is_login);
                 Assert.False(string.IsNullOrEmpty(DataClass.GetInstance.token));
@@ -51,7 +40,7 @@ namespace DorriFen.Tests
         public void WrongPasswordShowsTheServersError()
         {
             using var phone = new Phone();
-            var screen = SignIn(phone, "wrong");
+            var screen = phone.SignIn("wrong");
             Assert.Contains("Sign in Error!\nInvalid phone number or password", screen);
             Assert.IsType<SignInPage>(Screen.TopPage);
             Assert.False(DataClass.GetInstance.is_login);
