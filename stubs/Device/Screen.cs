@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
+using MapBox;
 using Xamarin.Forms;
 
 namespace DorriFen.Device
@@ -85,6 +86,8 @@ namespace DorriFen.Device
                     return $"image: {Source(image.Source)}";
                 case ImageButton imageButton:
                     return $"image button: {Source(imageButton.Source)}";
+                case Map map:
+                    return $"map at {map.CurrentMapCenter}, pins: " + string.Join(", ", map.Pins.Where(p => p.IsVisible).Select(p => $"{p.Icon?.BundleName} {p.Position}"));
                 default:
                     return null;
             }
@@ -176,6 +179,16 @@ namespace DorriFen.Device
                     ((IButtonController)imageButton).SendClicked();
                     return true;
             }
+            // A finger on a view that takes no touch lands on the button beneath it in the same grid cell.
+            if (element is View touched && touched.Parent is Grid grid && touched.GestureRecognizers.Count == 0)
+            {
+                var below = grid.Children.OfType<Button>().FirstOrDefault(b => b.IsVisible && Covers(b, touched));
+                if (below != null)
+                {
+                    below.SendClicked();
+                    return true;
+                }
+            }
             for (var view = element as View ?? element.Parent as View; view != null; view = view.Parent as View)
             {
                 var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
@@ -188,6 +201,13 @@ namespace DorriFen.Device
             return false;
         }
 
+        static bool Covers(View below, View view)
+        {
+            int row = Grid.GetRow(below), column = Grid.GetColumn(below);
+            return Grid.GetRow(view) >= row && Grid.GetRow(view) < row + Grid.GetRowSpan(below)
+                && Grid.GetColumn(view) >= column && Grid.GetColumn(view) < column + Grid.GetColumnSpan(below);
+        }
+
         static List<string> RowText(SfListView list, object item)
         {
             return Shown(list).Where(e => e.BindingContext == item).Select(Describe).Where(t => t != null).ToList();
@@ -195,7 +215,7 @@ namespace DorriFen.Device
 
         public static bool Type(Page page, string name, string text)
         {
-            var entry = Shown(page).OfType<Entry>().FirstOrDefault(e => e.StyleId == name || e.Placeholder == name);
+            var entry = Shown(page).OfType<Entry>().FirstOrDefault(e => e.StyleId == name || e.Placeholder == name || (!string.IsNullOrEmpty(name) && e.Text == name));
             if (entry == null)
             {
                 return false;
