@@ -32,7 +32,7 @@ namespace Android.App
         public static InputMethodManager InputMethodManager { get; } = new InputMethodManager();
 
         // The phone's data folder (kept Application.Properties and the app's isolated store).
-        public static string DataFolder { get; private set; } = Path.Combine(Path.GetTempPath(), "dorrifen-phone-" + Environment.ProcessId);
+        public static string DataFolder { get; private set; } = Path.Combine(Path.GetTempPath(), "dorrifen-phone");
 
         // The activity in front, or null when the app is not running.
         public static Activity Current => _stack.LastOrDefault();
