@@ -8,23 +8,25 @@ using Xamarin.Forms;
 namespace DorriFen.Driver.Behaviors
 {
     /// <summary>
-    /// Keeps the map's pins equal to a view model's pin collection, following its changes.
+    /// Keeps one of the map's collections equal to a view model's collection, following its changes.
     /// </summary>
-    public class BindingPinsBehavior : MapBehavior
+    public abstract class BindingCollectionBehavior<T> : MapBehavior
     {
-        public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(ObservableCollection<Pin>), typeof(BindingPinsBehavior),
-            propertyChanged: (b, o, n) => ((BindingPinsBehavior)b).OnValueChanged((ObservableCollection<Pin>)o, (ObservableCollection<Pin>)n));
+        public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(ObservableCollection<T>), typeof(BindingCollectionBehavior<T>),
+            propertyChanged: (b, o, n) => ((BindingCollectionBehavior<T>)b).OnValueChanged((ObservableCollection<T>)o, (ObservableCollection<T>)n));
 
-        public ObservableCollection<Pin> Value
+        public ObservableCollection<T> Value
         {
-            get { return (ObservableCollection<Pin>)GetValue(ValueProperty); }
+            get { return (ObservableCollection<T>)GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
         }
 
-        protected override void Attach(Map map) => Sync();
-        protected override void Detach(Map map) => map.Pins.Clear();
+        protected abstract IList<T> Target(Map map);
 
-        void OnValueChanged(ObservableCollection<Pin> oldValue, ObservableCollection<Pin> newValue)
+        protected override void Attach(Map map) => Sync();
+        protected override void Detach(Map map) => Target(map).Clear();
+
+        void OnValueChanged(ObservableCollection<T> oldValue, ObservableCollection<T> newValue)
         {
             if (oldValue != null)
             {
@@ -39,62 +41,31 @@ namespace DorriFen.Driver.Behaviors
 
         void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => Sync();
 
-        void Sync() => MapCollections.CopyTo(Value, AssociatedObject?.Pins);
-    }
-
-    /// <summary>
-    /// Keeps the map's polylines equal to a view model's polyline collection.
-    /// </summary>
-    public class BindingPolylinesBehavior : MapBehavior
-    {
-        public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(ObservableCollection<Polyline>), typeof(BindingPolylinesBehavior),
-            propertyChanged: (b, o, n) => ((BindingPolylinesBehavior)b).OnValueChanged((ObservableCollection<Polyline>)o, (ObservableCollection<Polyline>)n));
-
-        public ObservableCollection<Polyline> Value
+        /// <summary>Makes the map's collection hold the items of Value (none when Value is null).</summary>
+        void Sync()
         {
-            get { return (ObservableCollection<Polyline>)GetValue(ValueProperty); }
-            set { SetValue(ValueProperty, value); }
-        }
-
-        protected override void Attach(Map map) => Sync();
-        protected override void Detach(Map map) => map.Polylines.Clear();
-
-        void OnValueChanged(ObservableCollection<Polyline> oldValue, ObservableCollection<Polyline> newValue)
-        {
-            if (oldValue != null)
-            {
-                oldValue.CollectionChanged -= OnCollectionChanged;
-            }
-            if (newValue != null)
-            {
-                newValue.CollectionChanged += OnCollectionChanged;
-            }
-            Sync();
-        }
-
-        void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => Sync();
-
-        void Sync() => MapCollections.CopyTo(Value, AssociatedObject?.Polylines);
-    }
-
-    static class MapCollections
-    {
-        /// <summary>Makes target hold the items of source (none when source is null).</summary>
-        public static void CopyTo<T>(IList<T> source, IList<T> target)
-        {
-            if (target == null)
+            if (AssociatedObject == null)
             {
                 return;
             }
+            var target = Target(AssociatedObject);
             target.Clear();
-            if (source == null)
-            {
-                return;
-            }
-            foreach (T item in new List<T>(source))
+            foreach (T item in new List<T>(Value ?? new ObservableCollection<T>()))
             {
                 target.Add(item);
             }
         }
+    }
+
+    /// <summary>Keeps the map's pins equal to a view model's pin collection.</summary>
+    public class BindingPinsBehavior : BindingCollectionBehavior<Pin>
+    {
+        protected override IList<Pin> Target(Map map) => map.Pins;
+    }
+
+    /// <summary>Keeps the map's polylines equal to a view model's polyline collection.</summary>
+    public class BindingPolylinesBehavior : BindingCollectionBehavior<Polyline>
+    {
+        protected override IList<Polyline> Target(Map map) => map.Polylines;
     }
 }
