@@ -27,33 +27,15 @@ namespace DorriFen.Driver.Behaviors
             }
         }
 
-        void OnMoveCameraRequested(CameraPerspective camera) => AssociatedObject?.MoveCamera(camera);
+        protected virtual void OnMoveCameraRequested(CameraPerspective camera) => AssociatedObject?.MoveCamera(camera);
     }
 
-    public class InitialCameraBehavior : MapBehavior
+    /// <summary>
+    /// Carries an InitialCameraRequest to the map: the camera is placed where the map starts.
+    /// </summary>
+    public class InitialCameraBehavior : MoveCameraBehavior
     {
-        public static readonly BindableProperty RequestProperty = BindableProperty.Create(nameof(Request), typeof(InitialCameraRequest), typeof(InitialCameraBehavior), propertyChanged: OnRequestChanged);
-
-        public InitialCameraRequest Request
-        {
-            get { return (InitialCameraRequest)GetValue(RequestProperty); }
-            set { SetValue(RequestProperty, value); }
-        }
-
-        static void OnRequestChanged(BindableObject bindable, object oldValue, object newValue)
-        {
-            var behavior = (InitialCameraBehavior)bindable;
-            if (oldValue is InitialCameraRequest oldRequest)
-            {
-                oldRequest.MoveCameraRequested -= behavior.OnMoveCameraRequested;
-            }
-            if (newValue is InitialCameraRequest newRequest)
-            {
-                newRequest.MoveCameraRequested += behavior.OnMoveCameraRequested;
-            }
-        }
-
-        void OnMoveCameraRequested(CameraPerspective camera) => AssociatedObject?.SetInitialCamera(camera);
+        protected override void OnMoveCameraRequested(CameraPerspective camera) => AssociatedObject?.SetInitialCamera(camera);
     }
 
     public class LocationIsOnWaterBehavior : MapBehavior

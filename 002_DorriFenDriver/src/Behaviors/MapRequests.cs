@@ -18,11 +18,8 @@ namespace DorriFen.Driver.Behaviors
     /// Places the camera where the map should start (see Map.SetInitialCamera), through
     /// InitialCameraBehavior.
     /// </summary>
-    public class InitialCameraRequest
+    public class InitialCameraRequest : MoveCameraRequest
     {
-        internal event Action<CameraPerspective> MoveCameraRequested;
-
-        public void MoveCamera(CameraPerspective camera) => MoveCameraRequested?.Invoke(camera);
     }
 
     /// <summary>
