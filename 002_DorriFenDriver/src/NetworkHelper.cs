@@ -1,3 +1,4 @@
+using System;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -33,13 +34,14 @@ namespace DorriFen.Driver
             return CrossConnectivity.Current.IsConnected;
         }
         /// <summary>
-        /// Only reports the connection state; no host is contacted, and it completes synchronously.
+        /// Reports whether the app's host accepts a connection on its port; false when offline.
         /// </summary>
         public async Task<bool> IsHostReachable()
         {
             if (!CrossConnectivity.Current.IsConnected)
                 return false;
-            return true;
+            var host = new Uri(Constants.ROOT);
+            return await CrossConnectivity.Current.IsRemoteReachable(host.Host, host.Port);
         }
     }
 }

@@ -1,5 +1,7 @@
 // Stand-in for Xam.Plugin.Connectivity (written from this app's calls): the machine's network state.
 using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Plugin.Connectivity.Abstractions;
 
 namespace Plugin.Connectivity.Abstractions
@@ -36,6 +38,26 @@ namespace Plugin.Connectivity
         }
 
         public bool IsConnected => NetworkInterface.GetIsNetworkAvailable();
+
+        /// <summary>True when a TCP connection to host:port opens within msTimeout.</summary>
+        public async Task<bool> IsRemoteReachable(string host, int port = 80, int msTimeout = 5000)
+        {
+            using (var client = new TcpClient())
+            {
+                try
+                {
+                    var connect = client.ConnectAsync(host, port);
+                    if (await Task.WhenAny(connect, Task.Delay(msTimeout)) != connect)
+                        return false;
+                    await connect;
+                    return true;
+                }
+                catch (SocketException)
+                {
+                    return false;
+                }
+            }
+        }
 
         public event ConnectivityChangedEventHandler ConnectivityChanged;
 

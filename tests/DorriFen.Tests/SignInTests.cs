@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using DorriFen.Device;
 using DorriFen.Driver;
 using DorriFen.Driver.Views;
@@ -37,13 +39,29 @@ namespace DorriFen.Tests
         }
 
         [Fact]
-        public void WrongPasswordShowsTheServersError()
+        public void ServerErrorsReachTheAlert()
         {
             using var phone = new Phone();
             var screen = phone.SignIn("wrong");
             Assert.Contains("Sign in Error!\nInvalid phone number or password", screen);
             Assert.IsType<SignInPage>(Screen.TopPage);
             Assert.False(DataClass.GetInstance.is_login);
+
+            phone.Do("tap Okay");
+            var root = Constants.ROOT;
+            var stopped = new TcpListener(IPAddress.Loopback, 0);
+            stopped.Start();
+            Constants.ROOT = "http://127.0.0.1:" + ((IPEndPoint)stopped.LocalEndpoint).Port;
+            stopped.Stop();
+            try
+            {
+                Assert.Contains("Host Unreachable!", phone.SignIn("driver123"));
+                Assert.False(DataClass.GetInstance.is_login);
+            }
+            finally
+            {
+                Constants.ROOT = root;
+            }
         }
     }
 }
