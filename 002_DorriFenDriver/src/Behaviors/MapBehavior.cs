@@ -6,29 +6,22 @@ using Xamarin.Forms;
 namespace DorriFen.Driver.Behaviors
 {
     /// <summary>
-    /// Base of the map binding behaviours: keeps the map it is attached to and shares the map's
-    /// binding context, so the behaviour's own properties bind to the page's view model.
+    /// Base of the map binding behaviours: a BehaviorBase on the map (so the behaviour's own
+    /// properties bind to the page's view model) with Attach/Detach hooks for the map.
     /// </summary>
-    public abstract class MapBehavior : Behavior<Map>
+    public abstract class MapBehavior : BehaviorBase<Map>
     {
-        protected Map AssociatedObject { get; private set; }
-
         protected override void OnAttachedTo(Map map)
         {
             base.OnAttachedTo(map);
-            AssociatedObject = map;
-            BindingContext = map.BindingContext;
-            map.BindingContextChanged += OnMapBindingContextChanged;
             Attach(map);
         }
 
         protected override void OnDetachingFrom(Map map)
         {
             Detach(map);
-            map.BindingContextChanged -= OnMapBindingContextChanged;
-            BindingContext = null;
-            AssociatedObject = null;
             base.OnDetachingFrom(map);
+            BindingContext = null;
         }
 
         protected virtual void Attach(Map map)
@@ -37,11 +30,6 @@ namespace DorriFen.Driver.Behaviors
 
         protected virtual void Detach(Map map)
         {
-        }
-
-        void OnMapBindingContextChanged(object sender, EventArgs e)
-        {
-            BindingContext = AssociatedObject.BindingContext;
         }
     }
 
