@@ -178,7 +178,7 @@ namespace DorriFen.Server
                 var body = await Body(req);
                 if (Auth(store, req, body) is not Driver d)
                     return Unauthorized();
-                var v = store.Vouchers.FirstOrDefault(x => x.DriverId == null && !x.IsPaid && string.Equals(x.Code, Str(body?["voucher_code"]), StringComparison.OrdinalIgnoreCase));
+                var v = store.FreeVoucher(Str(body?["voucher_code"]));
                 if (v == null)
                     return Fail(404, "Voucher doesn't exist");
                 v.DriverId = d.Id;
@@ -204,8 +204,9 @@ namespace DorriFen.Server
             {
                 if (Auth(store, req, await Body(req)) is null)
                     return Unauthorized();
-                var v = new Voucher { Id = store.Vouchers.Max(x => x.Id) + 1, Code = Store.NewCode(4).ToUpperInvariant(), Rate = 10, PassengerId = store.Passengers[0].Id };
-                store.Vouchers.Add(v);
+                var v = store.NewVoucher();
+                v.Rate = 10;
+                v.PassengerId = store.Passengers[0].Id;
                 return Reply(200, ("voucher", store.VoucherJson(v, Root(req))));
             });
         }
@@ -240,10 +241,10 @@ namespace DorriFen.Server
 
         static void MapPlaces(WebApplication app, Store store)
         {
-            app.MapGet("/api/v1/places/search", (HttpRequest req) =>
+            var places = app.MapGroup("/api/v1/places").AddEndpointFilter(async (ctx, next) =>
+                ctx.HttpContext.Request.Headers.Authorization.ToString() == OsmAuth ? await next(ctx) : Results.Json(new { error = "Unauthorized" }, statusCode: 401));
+            places.MapGet("/search", (HttpRequest req) =>
             {
-                if (req.Headers.Authorization.ToString() != OsmAuth)
-                    return Results.Json(new { error = "Unauthorized" }, statusCode: 401);
                 var (lat, lng) = Point(req);
                 var words = Store.Normalize(req.Query["keyword"]).Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 var results = store.Places.Where(p => words.All(Store.Normalize(p.Name + " " + p.Address).Contains))
@@ -251,10 +252,8 @@ namespace DorriFen.Server
                     .Select(p => new { id = p.Id, name = p.Name, address = p.Address, latitude = p.Latitude, longitude = p.Longitude });
                 return Reply(200, ("results", results));
             });
-            app.MapGet("/api/v1/places/reverse_geocode", (HttpRequest req) =>
+            places.MapGet("/reverse_geocode", (HttpRequest req) =>
             {
-                if (req.Headers.Authorization.ToString() != OsmAuth)
-                    return Results.Json(new { error = "Unauthorized" }, statusCode: 401);
                 var (lat, lng) = Point(req);
                 var near = store.Places.OrderBy(p => Store.Km(lat, lng, p.Latitude, p.Longitude)).FirstOrDefault();
                 var found = near != null && Store.Km(lat, lng, near.Latitude, near.Longitude) <= 0.3;
@@ -293,12 +292,7 @@ namespace DorriFen.Server
                 var d = store.Drivers.FirstOrDefault(x => x.Id == id);
                 if (d == null)
                     return Fail(404, "Driver not found");
-                var v = store.Vouchers.FirstOrDefault(x => x.DriverId == null && !x.IsPaid && string.Equals(x.Code, Str(body?["code"]), StringComparison.OrdinalIgnoreCase));
-                if (v == null)
-                {
-                    v = new Voucher { Id = store.Vouchers.Max(x => x.Id) + 1, Code = Str(body?["code"]) ?? Store.NewCode(4).ToUpperInvariant() };
-                    store.Vouchers.Add(v);
-                }
+                var v = store.FreeVoucher(Str(body?["code"])) ?? store.NewVoucher(Str(body?["code"]));
                 v.Rate = Num(body?["rate"]) ?? (v.Rate > 0 ? v.Rate : 10);
                 v.PassengerId = (int?)Num(body?["passenger_id"]) ?? (v.PassengerId > 0 ? v.PassengerId : store.Passengers[0].Id);
                 v.DriverId = d.Id;

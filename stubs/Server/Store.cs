@@ -108,6 +108,17 @@ namespace DorriFen.Server
             return token;
         }
 
+        // A voucher with this code that no driver holds yet and that is not paid.
+        public Voucher FreeVoucher(string code) =>
+            Vouchers.FirstOrDefault(v => v.DriverId == null && !v.IsPaid && string.Equals(v.Code, code, StringComparison.OrdinalIgnoreCase));
+
+        public Voucher NewVoucher(string code = null)
+        {
+            var v = new Voucher { Id = Vouchers.Max(x => x.Id) + 1, Code = code ?? NewCode(4).ToUpperInvariant() };
+            Vouchers.Add(v);
+            return v;
+        }
+
         public (double, double) Position(Driver d) => (d.Latitude ?? DefaultLatitude, d.Longitude ?? DefaultLongitude);
 
         public static string Abs(string root, string path) => string.IsNullOrEmpty(path) || path.StartsWith("http") ? path : root + path;
