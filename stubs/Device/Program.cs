@@ -4,7 +4,10 @@ using System.Globalization;
 using System.Linq;
 using Android.App;
 using DorriFen.Driver.Droid;
+using DorriFen.Driver.Helpers;
 using Plugin.Media;
+using Prism.Events;
+using Prism.Navigation;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -91,6 +94,11 @@ namespace DorriFen.Device
                     break;
                 case "back":
                     ActivityHost.BackPressed();
+                    break;
+                case "open":
+                    // What a side-menu row does: the map page's view model navigates by the event.
+                    ((Prism.PrismApplicationBase)Xamarin.Forms.Application.Current).Container.Resolve<IEventAggregator>().GetEvent<NavigatePageEvent>()
+                        .Publish(new NavigationParams(rest, new NavigationParameters()));
                     break;
                 case "gps":
                     var position = rest.Split(' ').Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToArray();

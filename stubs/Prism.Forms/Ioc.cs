@@ -36,7 +36,7 @@ namespace Prism
             OnInitialized();
         }
 
-        protected IContainerProvider Container { get; }
+        public IContainerProvider Container { get; }
 
         /// <summary>Navigation from the application root: the first NavigateAsync sets MainPage.</summary>
         protected INavigationService NavigationService { get; }
