@@ -86,10 +86,19 @@ namespace DorriFen.Device
                     }
                     break;
                 case "type":
-                    var parts = rest.Split(' ', 2);
-                    if (!Screen.Type(Screen.TopPage, parts[0], parts.Length > 1 ? parts[1] : ""))
+                    // A quoted NAME may hold spaces: type "Juan Dela Cruz" TEXT.
+                    var end = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : rest.IndexOf(' ');
+                    var name = end < 0 ? rest.Trim('"') : rest.Substring(0, end).Trim('"');
+                    var text = end < 0 ? "" : rest.Substring(end + 1).TrimStart();
+                    if (!Screen.Type(Screen.TopPage, name, text))
                     {
-                        note = $"no entry named {parts[0]}\n";
+                        note = $"no entry named {name}\n";
+                    }
+                    break;
+                case "swipe":
+                    if (!Screen.Swipe(Screen.TopPage, rest == "left"))
+                    {
+                        note = "nothing to swipe\n";
                     }
                     break;
                 case "back":

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using CarouselView.FormsPlugin.Abstractions;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
 using MapBox;
@@ -201,6 +202,14 @@ namespace DorriFen.Device
             return false;
         }
 
+        /// <summary>A finger's swipe on the first carousel on screen: left shows the next page.</summary>
+        public static bool Swipe(Page page, bool left)
+        {
+            var carousel = Shown(page).OfType<CarouselViewControl>().FirstOrDefault();
+            carousel?.Swipe(left);
+            return carousel != null;
+        }
+
         static bool Covers(View below, View view)
         {
             int row = Grid.GetRow(below), column = Grid.GetColumn(below);
@@ -215,7 +224,11 @@ namespace DorriFen.Device
 
         public static bool Type(Page page, string name, string text)
         {
-            var entry = Shown(page).OfType<Entry>().FirstOrDefault(e => e.StyleId == name || e.Placeholder == name || (!string.IsNullOrEmpty(name) && e.Text == name));
+            // #N is the N-th entry in the order the screen prints them.
+            var entries = Shown(page).OfType<Entry>().ToList();
+            var entry = name.StartsWith("#") && int.TryParse(name.Substring(1), out var n)
+                ? entries.ElementAtOrDefault(n - 1)
+                : entries.FirstOrDefault(e => e.StyleId == name || e.Placeholder == name || (!string.IsNullOrEmpty(name) && e.Text == name));
             if (entry == null)
             {
                 return false;

@@ -1,4 +1,4 @@
-// Stand-in for CarouselView.FormsPlugin (written from this app's calls): shows the item at Position.
+// Stand-in for CarouselView.FormsPlugin (written from this app's calls): shows the item at Position; a swipe moves it.
 using System.Collections;
 using System.Linq;
 using Xamarin.Forms;
@@ -23,6 +23,13 @@ namespace CarouselView.FormsPlugin.Abstractions
         {
             get => (IEnumerable)GetValue(ItemsSourceProperty);
             set => SetValue(ItemsSourceProperty, value);
+        }
+
+        // A finger's swipe: left moves to the next item, right to the previous one, within the items.
+        public void Swipe(bool left)
+        {
+            var count = ItemsSource?.Cast<object>().Count() ?? 0;
+            Position = System.Math.Max(0, System.Math.Min(count - 1, Position + (left ? 1 : -1)));
         }
 
         private void ShowCurrent()

@@ -1,4 +1,4 @@
-// Stand-in for Syncfusion SfListView (written from this app's calls): one row per item built from ItemTemplate, tap and selection events.
+// Stand-in for Syncfusion SfListView (written from this app's calls): one row per item built from ItemTemplate, tap, selection and appearing events.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,6 +28,11 @@ namespace Syncfusion.ListView.XForms
         public object ItemData { get; set; }
     }
 
+    public class ItemAppearingEventArgs : EventArgs
+    {
+        public object ItemData { get; set; }
+    }
+
     public class ItemSelectionChangedEventArgs : EventArgs
     {
         public IList<object> AddedItems { get; set; } = new List<object>();
@@ -49,6 +54,7 @@ namespace Syncfusion.ListView.XForms
         public static readonly BindableProperty IsStickyHeaderProperty = BindableProperty.Create(nameof(IsStickyHeader), typeof(bool), typeof(SfListView), false);
 
         private readonly StackLayout _rows = new StackLayout { Spacing = 0 };
+        private readonly HashSet<object> _appeared = new HashSet<object>();
 
         public SfListView()
         {
@@ -58,6 +64,8 @@ namespace Syncfusion.ListView.XForms
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
 
         public event EventHandler<ItemSelectionChangedEventArgs> SelectionChanged;
+
+        public event EventHandler<ItemAppearingEventArgs> ItemAppearing;
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
@@ -97,6 +105,7 @@ namespace Syncfusion.ListView.XForms
                 oldCollection.CollectionChanged -= OnCollectionChanged;
             if (newSource is INotifyCollectionChanged newCollection)
                 newCollection.CollectionChanged += OnCollectionChanged;
+            _appeared.Clear();
             Rebuild();
         }
 
@@ -126,6 +135,9 @@ namespace Syncfusion.ListView.XForms
                 tap.Tapped += (s, e) => TapItem(item);
                 row.GestureRecognizers.Add(tap);
                 _rows.Children.Add(row);
+                // A row first shown appears once the change that added it is done, as after a layout pass.
+                if (item != null && _appeared.Add(item))
+                    Device.BeginInvokeOnMainThread(() => ItemAppearing?.Invoke(this, new ItemAppearingEventArgs { ItemData = item }));
             }
         }
 

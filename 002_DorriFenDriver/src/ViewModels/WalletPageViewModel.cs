@@ -486,16 +486,15 @@ namespace DorriFen.Driver.ViewModels
         }
 
         /// <summary>
-        /// Fires when an item appears; it loads the next page only while the current tab's
-        /// pagination reports load_more.
+        /// Fires when an item appears; when the last one appears, it loads the next page only
+        /// while the current tab's pagination reports load_more.
         /// </summary>
         private void OnVoucherListPaginationCommand(object obj)
         {
-            if (obj is Voucher)
+            if (obj is Voucher && obj == vouchers?.LastOrDefault())
             {
                 Task.Run(async () =>
                 {
-                    IsLoading = true;
                     cts = new CancellationTokenSource();
                     try
                     {
@@ -504,6 +503,8 @@ namespace DorriFen.Driver.ViewModels
                             case 0:
                                 if ((vouchersActivePagination ?? new Pagination()).load_more)
                                 {
+                                    // Loading shows only while a page is asked for: its reply ends it.
+                                    IsLoading = true;
                                     _restService.SetDelegate(this);
 
                                     string __url = $"{vouchersActivePagination.url}&{Constants.ACCESS_TOKEN}";
@@ -516,6 +517,7 @@ namespace DorriFen.Driver.ViewModels
                             case 1:
                                 if ((vouchersClaimedPagination ?? new Pagination()).load_more)
                                 {
+                                    IsLoading = true;
                                     _restService.SetDelegate(this);
 
                                     string __url = $"{vouchersClaimedPagination.url}&{Constants.ACCESS_TOKEN}";

@@ -3,6 +3,7 @@ using Xamarin.Forms.Xaml;
 using DorriFen.Driver.Helpers;
 using System;
 using DorriFen.Driver.Models;
+using DorriFen.Driver.ViewModels;
 using Plugin.FirebasePushNotification;
 using Microsoft.AppCenter.Analytics;
 using DorriFen.Driver.Behaviors;
@@ -184,6 +185,7 @@ namespace DorriFen.Driver.Views
             var itemTemplate = new DataTemplate(itemContent.LoadDataTemplate);
             itemContent.parentValues = new object[] { itemTemplate, list, mainGrid, this };
             list.SetValue(SfListView.ItemTemplateProperty, itemTemplate);
+            list.ItemAppearing += (s, e) => ((WalletPageViewModel)BindingContext).VoucherListPaginationCommand.Execute(e.ItemData);
 
             mainGrid.Children.Add(list);
 
