@@ -108,7 +108,7 @@ namespace DorriFen.Driver
             containerRegistry.RegisterForNavigation<VoucherConfirmationPopupPage, VoucherConfirmationPopupPageViewModel>();
             containerRegistry.RegisterForNavigation<VoucherMessagePopupPage, VoucherMessagePopupPageViewModel>();
             containerRegistry.RegisterForNavigation<VoucherNotificationPopupPage, VoucherNotificationPopupPageViewModel>();
-            containerRegistry.RegisterForNavigation<VoucherMaxMessagePopupPage>();
+            containerRegistry.RegisterForNavigation<VoucherMaxMessagePopupPage, VoucherMaxMessagePopupPageViewModel>();
             containerRegistry.RegisterForNavigation<NotificationPopupPage, NotificationPopupPageViewModel>();
             containerRegistry.RegisterForNavigation<AdsDescriptionPopupPage, AdsDescriptionPopupPageViewModel>();
             containerRegistry.RegisterForNavigation<WatchAdSuccessfulPopupPage, WatchAdSuccessfulPopupPageViewModel>();

@@ -54,8 +54,11 @@ namespace DorriFen.Tests
             {
                 ActivityHost.Quit();
             }
-            // The process ends with the app: the next boot starts with no orientation listeners.
+            // The process ends with the app: the next boot starts with no orientation listeners or
+            // lock, on a phone held upright.
             typeof(CrossDeviceOrientation).GetField("OrientationChanged", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(CrossDeviceOrientation.Current, null);
+            CrossDeviceOrientation.Current.UnlockOrientation();
+            ActivityHost.Rotate(false);
         }
     }
 }

@@ -20,7 +20,8 @@ namespace DorriFen.Tests
                 Assert.IsType<GetAddressPage>(Screen.TopPage);
                 Assert.True(DataClass.GetInstance.is_login);
                 Assert.False(string.IsNullOrEmpty(DataClass.GetInstance.token));
-                Assert.Contains("Juan Dela Cruz", phone.Do("tap PurpleBurger"));
+                var menu = phone.Do("tap PurpleBurger");
+                Assert.Contains("Juan Dela Cruz\nGXA 123\nG01-12-345678", menu);
             }
             using (new Phone(data))
             {

@@ -1,5 +1,6 @@
 using DorriFen.Device;
 using DorriFen.Driver.Views;
+using MapBox.Helpers;
 using Xamarin.Forms;
 using Xunit;
 
@@ -17,6 +18,17 @@ namespace DorriFen.Tests
             Assert.Contains("entry phoneNumberEntry: [Enter Phone Number]", screen);
             Assert.Contains("entry passwordEntry: [Enter Password]", screen);
             Assert.Contains("[ SIGN IN ]", screen);
+        }
+
+        [Fact]
+        public void MapBoxReadsTheDeviceScreen()
+        {
+            using var phone = new Phone();
+            var metrics = DisplayMetricsHelper.Instance;
+            Assert.Equal(3, metrics.NativeScale);
+            Assert.Equal(360, metrics.ScreenWidth);
+            Assert.Equal(640, metrics.ScreenHeight);
+            Assert.Equal(360 / 320d, metrics.ScreenScale);
         }
 
         [Fact]

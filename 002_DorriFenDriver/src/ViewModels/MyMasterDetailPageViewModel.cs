@@ -10,7 +10,7 @@ using Xamarin.Forms;
 namespace DorriFen.Driver.ViewModels
 {
     /// <summary>
-    /// Side menu: shows the user's name and image, marks the current page, and publishes the
+    /// Side menu: shows the user's name, image, plate and licence numbers, marks the current page, and publishes the
     /// navigation requests it receives.
     /// </summary>
     public class MyMasterDetailPageViewModel : ViewModelBase
@@ -40,6 +40,20 @@ namespace DorriFen.Driver.ViewModels
             // Falls back to the placeholder image for both null and empty values.
             get => string.IsNullOrEmpty(_image) ? "UserImageHolder" : _image;
             set { _image = value; RaisePropertyChanged(nameof(image)); }
+        }
+
+        string _plate_number;
+        public string plate_number
+        {
+            get => _plate_number;
+            set { _plate_number = value; RaisePropertyChanged(nameof(plate_number)); }
+        }
+
+        string _license_number;
+        public string license_number
+        {
+            get => _license_number;
+            set { _license_number = value; RaisePropertyChanged(nameof(license_number)); }
         }
 
         bool _IsGestureEnabled;
@@ -88,6 +102,8 @@ namespace DorriFen.Driver.ViewModels
             // DataClass.GetInstance.user must be non-null at construction, or these lines throw.
             name = DataClass.GetInstance.user.name;
             image = DataClass.GetInstance.user.image;
+            plate_number = DataClass.GetInstance.user.plate_number;
+            license_number = DataClass.GetInstance.user.license_number;
 
             // Subscribes to both the user object and the singleton, so the menu refreshes when a
             // field changes and when the whole user object is replaced.
@@ -111,17 +127,21 @@ namespace DorriFen.Driver.ViewModels
             {
                 name = DataClass.GetInstance.user.name;
                 image = DataClass.GetInstance.user.image;
+                plate_number = DataClass.GetInstance.user.plate_number;
+                license_number = DataClass.GetInstance.user.license_number;
             }
         }
 
         private void DataClass_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // When the user object is replaced, handlers stay on the old instance; only name and
-            // image are re-read here.
+            // When the user object is replaced, handlers stay on the old instance; only the menu's
+            // values are re-read here.
             if (e.PropertyName.Equals(nameof(DataClass.GetInstance.user)))
             {
                 name = DataClass.GetInstance.user.name;
                 image = DataClass.GetInstance.user.image;
+                plate_number = DataClass.GetInstance.user.plate_number;
+                license_number = DataClass.GetInstance.user.license_number;
             }
         }
 

@@ -11,7 +11,6 @@ namespace DorriFen.Driver.Views
 
         public VoucherMaxMessagePopupPage()
         {
-            // Builds the XAML; OkayCommand binds to a BindingContext this page never sets.
             InitializeComponent();
         }
 
