@@ -141,7 +141,7 @@ namespace Android.App
             MainLoop.RunPending();
         }
 
-        // Closes the app: every activity is paused, stopped and destroyed (the app sleeps), and the process's queue ends.
+        // Closes the app: every activity is paused, stopped and destroyed (the app sleeps), and the process's queue and animation ticker end.
         public static void Quit()
         {
             MainLoop.Attach();
@@ -156,6 +156,7 @@ namespace Android.App
             HeadlessPlatform.Detach();
             _dialogs.Clear();
             MainLoop.Clear();
+            Ticker.SetDefault(null);
             Xamarin.Forms.Application.ClearCurrent();
         }
 

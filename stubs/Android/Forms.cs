@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.Android's Forms.Init: a headless Android platform for Xamarin.Forms (main-thread queue, timers, screen metrics, kept properties).
+// Stand-in for Xamarin.Forms.Platform.Android's Forms.Init: a headless Android platform for Xamarin.Forms (main-thread queue, timers, animation ticker, screen metrics, kept properties).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,7 +66,7 @@ namespace Xamarin.Forms
 
         public Ticker CreateTicker()
         {
-            return new NoAnimationTicker();
+            return new LoopTicker();
         }
 
         public Assembly[] GetAssemblies()
@@ -151,18 +151,27 @@ namespace Xamarin.Forms
         }
     }
 
-    // Animations are off, as in Android's developer option: each one jumps to its end.
-    sealed class NoAnimationTicker : Ticker
+    // Android's animation ticker: while animations run, a frame every 16 ms on the main loop.
+    sealed class LoopTicker : Ticker
     {
-        public override bool SystemEnabled => false;
+        int _run;
 
         protected override void EnableTimer()
         {
-            MainLoop.Post(SendFinish);
+            int run = ++_run;
+            MainLoop.StartTimer(TimeSpan.FromMilliseconds(16), () =>
+            {
+                if (run == _run)
+                {
+                    SendSignals();
+                }
+                return run == _run;
+            });
         }
 
         protected override void DisableTimer()
         {
+            _run++;
         }
     }
 

@@ -516,6 +516,7 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
             }
             Element.PropertyChanged += OnElementPropertyChanged;
             UpdatePresented();
+            UpdateDetailBounds();
         }
 
         void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -524,6 +525,16 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
             {
                 UpdatePresented();
             }
+            else if (e.PropertyName == VisualElement.WidthProperty.PropertyName || e.PropertyName == VisualElement.HeightProperty.PropertyName)
+            {
+                UpdateDetailBounds();
+            }
+        }
+
+        // The detail container fills the drawer layout, so the detail page is laid out at the page's (the screen's) size.
+        void UpdateDetailBounds()
+        {
+            ((IMasterDetailPageController)Element).DetailBounds = new Rectangle(0, 0, Math.Max(0, Element.Width), Math.Max(0, Element.Height));
         }
 
         void UpdatePresented()
