@@ -86,6 +86,10 @@ namespace DorriFen.Device
                     return $"image: {Source(image.Source)}";
                 case ImageButton imageButton:
                     return $"image button: {Source(imageButton.Source)}";
+                case Driver.VideoPlayer video when video.Status == Driver.VideoStatus.Playing:
+                    return $"video: {video.Source} playing {video.Position:m\\:ss} / {video.Duration:m\\:ss}";
+                case Driver.AdvertisementTimer timer when timer.Progress > 0:
+                    return $"ad timer: {timer.Progress * 100:0}%";
                 case Map map:
                     return $"map at {map.CurrentMapCenter}, pins: " + string.Join(", ", map.Pins.Where(p => p.IsVisible).Select(p => $"{p.Icon?.BundleName} {p.Position}"));
                 default:
