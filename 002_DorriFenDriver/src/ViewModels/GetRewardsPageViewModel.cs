@@ -671,7 +671,8 @@ namespace DorriFen.Driver.ViewModels
         {
             NavigationParameters nnavigationParameters = new NavigationParameters();
 
-            nnavigationParameters.Add("advertisement", obj);
+            nnavigationParameters.Add("Title", obj.title);
+            nnavigationParameters.Add("Description", obj.description);
             INavigationParameters navigationParameters = nnavigationParameters;
 
             await _navigationService.NavigateAsync("AdsDescriptionPopupPage", navigationParameters);
@@ -740,6 +741,15 @@ namespace DorriFen.Driver.ViewModels
 
             // Reset here because the info popup that set it has now closed.
             IsInfoTapped = false;
+        }
+
+        /// <summary>
+        /// The page is left for good, so rotations no longer reach it.
+        /// </summary>
+        public override void Destroy()
+        {
+            this._deviceOrientation.RemoveOrientationChangedDelegate(this.HandleOrientationChangedEventHandler);
+            base.Destroy();
         }
 
         /// <summary>
@@ -901,8 +911,6 @@ namespace DorriFen.Driver.ViewModels
         {
             if (first_ad != null)
             {
-                App.Log("Orientation Unlocked", "ItemTapped");
-                this._deviceOrientation.UnlockOrientation();
                 App.Log("ITEM TAPPED", "ItemTapped");
                 AdsModel tappedModel = obj as AdsModel;
 
@@ -911,6 +919,9 @@ namespace DorriFen.Driver.ViewModels
                 IsPlaying = false;
 
                 playedVideo = tappedModel;
+                // Unlocked once playedVideo is set, since a rotation reads its credit.
+                App.Log("Orientation Unlocked", "ItemTapped");
+                this._deviceOrientation.UnlockOrientation();
                 IsShowVideoAd = true;
             }
         }

@@ -22,6 +22,8 @@ namespace DorriFen.Driver.Views
             // while loading the layout.
             InitializeComponent();
             listView.SelectionChanged += OnSelectionChanged;
+            listView.ItemTapped += (sender, e) => ((GetRewardsPageViewModel)BindingContext).ItemTappedCommand.Execute(e.ItemData);
+            listView.ItemTemplate = new DataTemplate(LoadDataTemplate);
             SetContentPosition();
             App.Log("Finished Constructing GetRewardsPage");
         }
@@ -93,7 +95,7 @@ namespace DorriFen.Driver.Views
             listView.SetBinding(SfListView.AutoFitModeProperty, new Binding("Autofit") { Source = BindingContext, Mode = BindingMode.Default });
 
 
-            listView.SetBinding(SfListView.ItemsSourceProperty, new Binding("DriverRewards") { Source = BindingContext, Mode = BindingMode.Default });
+            listView.SetBinding(SfListView.ItemsSourceProperty, new Binding("ads") { Source = BindingContext, Mode = BindingMode.Default });
         }
 
         private void SetContentPosition()
