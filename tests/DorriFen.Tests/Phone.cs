@@ -38,10 +38,10 @@ namespace DorriFen.Tests
 
         public string Do(string command) => Program.Do(command);
 
-        /// <summary>Signs in the first seeded driver with this password; returns the screen once the map or an alert shows.</summary>
-        public string SignIn(string password)
+        /// <summary>Signs in a seeded driver (the first by default) with this password; returns the screen once the map or an alert shows.</summary>
+        public string SignIn(string password, string phoneNumber = "09171234567")
         {
-            Do("type phoneNumberEntry 09171234567");
+            Do("type phoneNumberEntry " + phoneNumber);
             Do("type passwordEntry " + password);
             Do("tap SIGN IN");
             MainLoop.RunUntil(() => Screen.TopPage is GetAddressPage || ActivityHost.Dialogs.Count > 0, TimeSpan.FromSeconds(10));

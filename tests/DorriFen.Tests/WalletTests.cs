@@ -5,7 +5,6 @@ using System.Text;
 using Android.App;
 using DorriFen.Device;
 using DorriFen.Driver.ViewModels;
-using DorriFen.Driver.Views;
 using Rg.Plugins.Popup.Services;
 using Xunit;
 
@@ -66,10 +65,7 @@ namespace DorriFen.Tests
                 }
             }
             using var phone = new Phone();
-            phone.Do("type phoneNumberEntry 09187654321");
-            phone.Do("type passwordEntry driver456");
-            phone.Do("tap SIGN IN");
-            MainLoop.RunUntil(() => Screen.TopPage is GetAddressPage, TimeSpan.FromSeconds(10));
+            phone.SignIn("driver456", "09187654321");
             var wallet = OpenWallet(phone);
             // The last row of the first page asks for the second, once.
             MainLoop.RunUntil(() => wallet.vouchers.Count > 20 && !wallet.IsLoading, TimeSpan.FromSeconds(5));
