@@ -240,8 +240,12 @@ namespace Prism.Navigation
                 return new NavigationResult { Exception = new InvalidOperationException("Nothing to go back from") };
             }
             var index = chain.IndexOf(leaving);
+            if (index < 0)
+            {
+                return new NavigationResult { Exception = new InvalidOperationException("The page is no longer shown") };
+            }
             var revealed = index > 0 ? chain[index - 1] : null;
-            Call(chain.Last(), a => a.OnNavigatedFrom(parameters));
+            Call(Chain(leaving).Last(), a => a.OnNavigatedFrom(parameters));
             Call(revealed, a => a.OnNavigatingTo(parameters));
             await SelfAsync(pop);
             Call(revealed, a => a.OnNavigatedTo(parameters));

@@ -30,5 +30,19 @@ namespace DorriFen.Tests
                 MainLoop.RunPending();
             }
         }
+
+        [Fact]
+        public void AClosedPopupsTimerLeavesThePagesShownAlone()
+        {
+            using var phone = new Phone();
+            phone.SignIn("driver123");
+            phone.Do("open NotificationPopupPage");
+            phone.Do("back");
+            phone.Do("open AdsTypeSelectionPage");
+            phone.Do("tap EarnLocalAds");
+            phone.Do("tap Lechon Treats");
+            // The popup's own timer goes back 5 s after it opened; the ad's first prompt comes after 7 s.
+            Assert.Contains("ad timer:", phone.Do("wait 6"));
+        }
     }
 }
