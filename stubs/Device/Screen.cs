@@ -173,6 +173,13 @@ namespace DorriFen.Device
                 }
             }
             var element = Find(page, text);
+            // A finger lands on the topmost view above it that fills its grid cell and takes touch.
+            if (element is View shown && shown.Parent is Grid cell)
+            {
+                element = cell.Children.Skip(cell.Children.IndexOf(shown) + 1).LastOrDefault(v => v.IsVisible && !v.InputTransparent && Covers(v, shown)
+                    && v.HorizontalOptions.Alignment == LayoutAlignment.Fill && v.VerticalOptions.Alignment == LayoutAlignment.Fill
+                    && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) ?? element;
+            }
             switch (element)
             {
                 case null:

@@ -29,29 +29,49 @@ namespace DorriFen.Tests
             Assert.Contains("Island Hopping", phone.Do("tap EarnLocalAds"));
         }
 
+        // The driver answers every prompt until the ad ends; returns the screen then.
+        static string AnswerEveryPrompt(Phone phone)
+        {
+            var answered = 0;
+            while (MainLoop.RunUntil(() => PromptShown() || Screen.TopPage is WatchAdSuccessfulPopupPage, TimeSpan.FromSeconds(40)) && PromptShown())
+            {
+                phone.Do("tap TapButtonIcon");
+                answered++;
+            }
+            Assert.True(answered > 0);
+            Assert.IsType<WatchAdSuccessfulPopupPage>(Screen.TopPage);
+            return phone.Do("screen");
+        }
+
         [Fact]
         public void AnsweredPromptsEarnTheAdsCredits()
         {
             using var phone = new Phone();
             OpenLocalAds(phone);
             Assert.Contains("ad timer:", phone.Do("tap Lechon Treats"));
-            var answered = 0;
-            // The driver answers every prompt until the 32 s ad ends.
-            while (MainLoop.RunUntil(() => PromptShown() || Screen.TopPage is WatchAdSuccessfulPopupPage, TimeSpan.FromSeconds(40)) && PromptShown())
-            {
-                phone.Do("tap TapButtonIcon");
-                answered++;
-            }
-            var screen = phone.Do("screen");
-            Assert.True(answered > 0);
-            Assert.IsType<WatchAdSuccessfulPopupPage>(Screen.TopPage);
+            var screen = AnswerEveryPrompt(phone);
             Assert.Contains("Pilot Bonus", screen);
             Assert.Contains("[ Watched ]", screen);
             Assert.Equal("Watched", ServerStatus("Lechon Treats"));
         }
 
         [Fact]
-        public void MissedPromptEndsTheAdWithoutCredit()
+        public void ATapOnTheVideoPlaysTheAdPausedByInfoAgain()
+        {
+            using var phone = new Phone();
+            OpenLocalAds(phone);
+            phone.Do("tap Lechon Treats");
+            phone.Do("wait 1");
+            Assert.Contains("AdsDescriptionPopupPage", phone.Do("tap Info"));
+            Assert.DoesNotContain("ad timer:", phone.Do("back"));
+            phone.Do("tap playButton");
+            var screen = phone.Do("wait 2");
+            Assert.Contains("ad1.mp4 playing 0:0", screen);
+            Assert.Contains("ad timer:", screen);
+        }
+
+        [Fact]
+        public void MissedPromptEndsTheAdWithoutCreditUntilATapPlaysItAgain()
         {
             using var phone = new Phone();
             OpenLocalAds(phone);
@@ -63,6 +83,10 @@ namespace DorriFen.Tests
             Assert.DoesNotContain("ad timer:", screen);
             Assert.IsType<GetRewardsPage>(Screen.TopPage);
             Assert.Equal("Unwatched", ServerStatus("Island Hopping"));
+            // A tap on the stopped video plays the ad again, and answering it earns its credits.
+            phone.Do("tap playButton");
+            Assert.Contains("[ Watched ]", AnswerEveryPrompt(phone));
+            Assert.Equal("Watched", ServerStatus("Island Hopping"));
         }
     }
 }
