@@ -122,7 +122,7 @@ namespace DorriFen.Driver
         {
             get {
                 if (string.IsNullOrEmpty(_token) && Xamarin.Forms.Application.Current.Properties.ContainsKey("token")) {
-                    _token = Xamarin.Forms.Application.Current.Properties["token"].ToString();
+                    _token = Xamarin.Forms.Application.Current.Properties["token"]?.ToString();
                 }
                 return _token;
             }

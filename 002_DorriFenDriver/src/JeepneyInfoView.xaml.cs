@@ -42,6 +42,9 @@ namespace DorriFen.Driver
 				// one, and closing shrinks from whatever heights were reached.
 				animation.Commit(view, "ViewAnimation", rate: 25, length: 300, easing: Easing.Linear, finished: (a, b) =>
 				{
+					// An opening aborted by a close leaves the details hidden.
+					if (b)
+						return;
 					view.driverImage.IsVisible = true;
 					view.driverName.IsVisible = true;
 					view.starImage.IsVisible = true;

@@ -217,9 +217,10 @@ namespace DorriFen.Driver
                         // The multipart content is serialized only to produce the log line.
                         var jsonData = JsonConvert.SerializeObject(multipartFormData);
                         App.Log($"MULTI DATA {jsonData}", nameof(MultiPartDataContentAsync));
-                        new HttpRequestMessage(restMethod, new Uri(url)).SetTimeout(TimeSpan.FromSeconds(timeout));
                         // Any method other than PUT is sent as POST.
-                        var response = restMethod == HttpMethod.Put ? await client.PutAsync(uri, multipartFormData, ct) : await client.PostAsync(uri, multipartFormData, ct);
+                        var request = new HttpRequestMessage(restMethod == HttpMethod.Put ? HttpMethod.Put : HttpMethod.Post, uri) { Content = multipartFormData };
+                        request.SetTimeout(TimeSpan.FromSeconds(timeout));
+                        var response = await client.SendAsync(request, ct);
                         using (response)
                             await RequestAsync(response, ct, wsType);
                     }
@@ -241,7 +242,7 @@ namespace DorriFen.Driver
                 // After recursion the JSON is reparsed, so a nested token's Path is relative to
                 // the sub-object. The dotted keyPath.key form is needed to match nested stream
                 // keys.
-                if (streams.ContainsKey(objVal.Path) || streams.ContainsKey($"{keyPath}.{obj.Key}"))
+                if (streams.ContainsKey(string.IsNullOrEmpty(keyPath) ? objVal.Path : $"{keyPath}.{obj.Key}"))
                 {
                     // Streams are attached only when the field path or its parent path contains
                     // "image", ignoring case. A matching stream under any other name is skipped
@@ -262,7 +263,7 @@ namespace DorriFen.Driver
                         multipartFormData.Add(streamContent);
                     }
                 }
-                else if (!objVal.HasValues && !string.IsNullOrEmpty(objVal.ToString()))
+                else if ((!objVal.HasValues || objVal is JArray) && !string.IsNullOrEmpty(objVal.ToString()))
                 {
                     var pName = MultiPartPath(keyPath, obj);
                     App.Log($"PathName: {pName} = {objVal.ToString()}", nameof(AddMultiPart));
@@ -275,7 +276,7 @@ namespace DorriFen.Driver
                 }
                 // Nested objects recurse with the key appended to the dotted path, for example
                 // "driver" then "driver.car".
-                if (objVal.HasValues)
+                if (objVal.HasValues && objVal is JObject)
                     AddMultiPart(multipartFormData, objVal.ToString(), streams, $"{(string.IsNullOrEmpty(keyPath) ? "" : $"{keyPath}.")}{obj.Key}");
             }
         }
@@ -316,9 +317,9 @@ namespace DorriFen.Driver
             // A reply counts as JSON when it is non-empty and contains no "<html". An HTML error
             // page therefore falls through to the plain status-code message.
             var isJson = !string.IsNullOrEmpty(responseContent) && !responseContent.Contains("<html");
-            // A successful reply is always parsed, so a success body must be a JSON object or
-            // parsing throws.
-            var json = isJson || response.IsSuccessStatusCode ? JObject.Parse(responseContent) : null;
+            // A successful reply is always parsed, an empty one as an empty object, so a non-empty
+            // success body must be a JSON object or parsing throws.
+            var json = isJson || response.IsSuccessStatusCode ? (string.IsNullOrEmpty(responseContent) ? new JObject() : JObject.Parse(responseContent)) : null;
             App.Log($"Response: {json}", nameof(RequestAsync));
 
             if (response.IsSuccessStatusCode)

@@ -40,7 +40,7 @@ namespace DorriFen.Driver
         {
             // An unset Android falls back to Value. Assigning through the setter marks Android as
             // set, so later calls keep the copied value.
-            Android = string.IsNullOrEmpty(AndroidIndicator) ? Value : Android;
+            Android = AndroidIndicator == null ? Value : Android;
             return ScaleCS.ScaleCornerRadius(Android, Value);
         }
     }

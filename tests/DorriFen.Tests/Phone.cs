@@ -2,9 +2,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using Android.App;
 using DorriFen.Device;
+using DorriFen.Driver;
 using DorriFen.Driver.Views;
 using DorriFen.Server;
 using Microsoft.AspNetCore.Builder;
@@ -46,6 +49,24 @@ namespace DorriFen.Tests
             Do("tap SIGN IN");
             MainLoop.RunUntil(() => Screen.TopPage is GetAddressPage || ActivityHost.Dialogs.Count > 0, TimeSpan.FromSeconds(10));
             return Do("screen");
+        }
+
+        /// <summary>Runs the action with the app's host pointed at a port where nothing listens.</summary>
+        public static void ServerUnreachable(Action action)
+        {
+            var root = Constants.ROOT;
+            var stopped = new TcpListener(IPAddress.Loopback, 0);
+            stopped.Start();
+            Constants.ROOT = "http://127.0.0.1:" + ((IPEndPoint)stopped.LocalEndpoint).Port;
+            stopped.Stop();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Constants.ROOT = root;
+            }
         }
 
         public void Dispose()

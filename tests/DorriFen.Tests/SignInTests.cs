@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using DorriFen.Device;
 using DorriFen.Driver;
 using DorriFen.Driver.Views;
@@ -49,20 +47,11 @@ namespace DorriFen.Tests
             Assert.False(DataClass.GetInstance.is_login);
 
             phone.Do("tap Okay");
-            var root = Constants.ROOT;
-            var stopped = new TcpListener(IPAddress.Loopback, 0);
-            stopped.Start();
-            Constants.ROOT = "http://127.0.0.1:" + ((IPEndPoint)stopped.LocalEndpoint).Port;
-            stopped.Stop();
-            try
+            Phone.ServerUnreachable(() =>
             {
                 Assert.Contains("Host Unreachable!", phone.SignIn("driver123"));
                 Assert.False(DataClass.GetInstance.is_login);
-            }
-            finally
-            {
-                Constants.ROOT = root;
-            }
+            });
         }
     }
 }

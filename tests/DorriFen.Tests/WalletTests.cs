@@ -54,6 +54,17 @@ namespace DorriFen.Tests
         }
 
         [Fact]
+        public void AFetchThatCannotReachTheServerEndsLoading()
+        {
+            using var phone = new Phone();
+            phone.SignIn("driver123");
+            var wallet = OpenWallet(phone);
+            Phone.ServerUnreachable(() => phone.Do("tap Claimed"));
+            Assert.True(MainLoop.RunUntil(() => ActivityHost.Dialogs.Count > 0 && !wallet.IsLoading, TimeSpan.FromSeconds(5)));
+            Assert.Contains("Host Unreachable!", phone.Do("screen"));
+        }
+
+        [Fact]
         public void ActiveListPagesThroughTheServer()
         {
             using (var http = new HttpClient())

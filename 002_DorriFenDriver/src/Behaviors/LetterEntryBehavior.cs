@@ -18,8 +18,8 @@ namespace DorriFen.Driver.Behaviors
 
         Grid parentView;
         /// <summary>
-        /// Set when this handler restores the old text, so the resulting TextChanged event is not
-        /// treated as a deletion.
+        /// Set when this handler restores the old text, so the resulting TextChanged event is
+        /// treated neither as a deletion nor as an entry, and moves no focus.
         /// </summary>
         bool isFromOldText = false;
         protected override void OnAttachedTo(CustomEntry bindable)
@@ -80,13 +80,17 @@ namespace DorriFen.Driver.Behaviors
                 }
                 else
                 {
-                    isFromOldText = false;
+                    if (isFromOldText)
+                    {
+                        isFromOldText = false;
+                        return;
+                    }
                     // More than one non-space character reverts to the previous text, so each box
                     // holds at most one character.
                     if (e.NewTextValue.Trim().Length > 1)
                     {
-                        customEntry.Text = e.OldTextValue;
                         isFromOldText = true;
+                        customEntry.Text = e.OldTextValue;
                         return;
                     }
                     // Exactly one character moves focus forward; whitespace-only input has a

@@ -230,7 +230,7 @@ namespace DorriFen.Driver.ViewModels {
                 // worker thread.
                 _ = Task.Run(async () => {
                     App.Log($"OnCurrentPasswordCommand", "OnCurrentPasswordCommand");
-                    cts = new CancellationTokenSource();
+                    var source = cts = new CancellationTokenSource();
                     try {
                         IsLoading = true;
                         _restService.SetDelegate(this);
@@ -240,7 +240,7 @@ namespace DorriFen.Driver.ViewModels {
                         string _url = string.Format("{0}{1}{2}", Constants.ROOT_URL, Constants.DRIVER_URL, Constants.CHECK_PASSWORD_URL);
                         // The 0 passed here is the wsType that the reply handlers switch on. It
                         // must match case 0 in ReceiveJSONData.
-                        await _restService.PostRequestAsync(_url, data, cts.Token, 0, 100);
+                        await _restService.PostRequestAsync(_url, data, source.Token, 0, 100);
                     } catch (OperationCanceledException ex) {
                         App.Log($"CheckCurrentPassword" + ex.StackTrace + ex.Message, "OnCurrentPasswordCommand");
 
@@ -309,7 +309,7 @@ namespace DorriFen.Driver.ViewModels {
             if (!nextbol && !isClicked) {
                 isClicked = true;
                 _ = Task.Run(async () => {
-                    cts = new CancellationTokenSource();
+                    var source = cts = new CancellationTokenSource();
                     try {
                         IsLoading = true;
                         _restService.SetDelegate(this);
@@ -321,7 +321,7 @@ namespace DorriFen.Driver.ViewModels {
                         string _url = string.Format("{0}{1}{2}", Constants.ROOT_URL, Constants.DRIVER_URL, Constants.CHANGE_PASSWORD_URL);
                         // The 1 passed here is the wsType that routes the reply to the save branch
                         // in ReceiveJSONData.
-                        await _restService.PutRequestAsync(_url, data, cts.Token, 1, 100);
+                        await _restService.PutRequestAsync(_url, data, source.Token, 1, 100);
                     } catch (OperationCanceledException ex) {
                         App.Log($"ChangePassword" + ex.StackTrace + ex.Message, "OnSubmitCommand");
 
@@ -355,9 +355,9 @@ namespace DorriFen.Driver.ViewModels {
 
         public void ReceiveJSONData(JObject jsonData, int wsType) {
             Device.BeginInvokeOnMainThread(() => {
-                // Treats "success", "200" or "OK" as success. A reply with no "status" key makes
-                // the indexer return null, and calling ToString on it throws.
-                if (jsonData["status"].ToString().Equals("success") || jsonData["status"].ToString().Equals("200") || jsonData["status"].ToString().Equals("OK")) {
+                // Treats "success", "200" or "OK" as success. A reply with no "status" key counts
+                // as a failure.
+                if ("success".Equals(jsonData["status"]?.ToString()) || "200".Equals(jsonData["status"]?.ToString()) || "OK".Equals(jsonData["status"]?.ToString())) {
                     App.Log($"ning sulod diri???", "ReceiveJSONData");
 
                     switch (wsType) {

@@ -429,10 +429,13 @@ namespace DorriFen.Driver.ViewModels
             }
             else if (navigationParams.Page.Equals("SignInPage"))
             {
-                // On sign-out, the position handler and the navigation subscription are detached,
-                // so this instance stops reacting after logout.
+                // On sign-out, the position, connectivity and push handlers and the navigation
+                // subscription are detached (Logout drops every push handler), so this instance
+                // stops reacting after logout.
                 DataClass.GetInstance.Logout();
                 Geolocator.instance.UpdatePosition -= Geolocator_UpdatePosition;
+                CrossConnectivity.Current.ConnectivityChanged -= Current_ConnectivityChanged;
+                CrossConnectivity.Current.ConnectivityTypeChanged -= Current_ConnectivityTypeChanged;
 
                 _statusStyle.SetStatusStyle(1);
                 _eventAggregator.GetEvent<NavigatePageEvent>().Unsubscribe(NavigateToSelectedPage);
@@ -638,6 +641,8 @@ namespace DorriFen.Driver.ViewModels
                 }
                 else
                 {
+                    // The reply or the failure clears isClicked, so a second tap waits for it.
+                    isClicked = true;
                     Task.Run(async () =>
                     {
                         cts = new CancellationTokenSource();
@@ -645,7 +650,7 @@ namespace DorriFen.Driver.ViewModels
                         {
                             ToggledStatus();
 
-                            IsLoading = false;
+                            IsLoading = true;
                             _restService.SetDelegate(this);
 
                             string url = string.Format("{0}{1}/{2}{3}?{4}", Constants.ROOT_URL, Constants.DRIVERS_URL, DataClass.GetInstance.user.id, Constants.CHECKED_IN_URL, Constants.ACCESS_TOKEN);
@@ -657,16 +662,19 @@ namespace DorriFen.Driver.ViewModels
                         {
                             App.Log("ToggleDriverStatus" + f.StackTrace + f.Message, nameof(OnSetAddressCommand));
                             IsLoading = false;
+                            isClicked = false;
                         }
                         catch (TimeoutException g)
                         {
                             App.Log("ToggleDriverStatus" + g.StackTrace + g.Message, nameof(OnSetAddressCommand));
                             IsLoading = false;
+                            isClicked = false;
                         }
                         catch (Exception ex)
                         {
                             App.Log("ToggleDriverStatus" + ex.StackTrace + ex.Message, nameof(OnSetAddressCommand));
                             IsLoading = false;
+                            isClicked = false;
                         }
                         cts = null;
                     });
@@ -1113,20 +1121,17 @@ namespace DorriFen.Driver.ViewModels
                 IsLoading = false;
 
                 _pageDialogService.DisplayAlertAsync(title, error, "Okay");
-                // Only before the first callback: a failed first reverse geocode re-centers the
-                // camera, and a failed toggle is flipped back. After that, only the alert is
-                // shown.
-                if (!IsGetLocation)
+                // Only before the first callback does a failed first reverse geocode re-center the
+                // camera. A failed toggle is always flipped back.
+                switch (wsType)
                 {
-                    switch (wsType)
-                    {
-                        case (int)WSType.FetchAddress:
+                    case (int)WSType.FetchAddress:
+                        if (!IsGetLocation)
                             MoveCameraRequest.MoveCamera(CameraPerspectiveFactory.FromCenterAndZoomLevel(DataClass.GetInstance.position, 15));
-                            break;
-                        case (int)WSType.ToggleDriverStatus:
-                            ToggledStatus();
-                            break;
-                    }
+                        break;
+                    case (int)WSType.ToggleDriverStatus:
+                        ToggledStatus();
+                        break;
                 }
                 isClicked = false;
                 IsGetLocation = true;

@@ -119,6 +119,13 @@ namespace DorriFen.Driver.ViewModels
             base.OnNavigatingTo(parameters);
         }
 
+        public override void Destroy()
+        {
+            _eventAggregator.GetEvent<HighlightItemEvent>().Unsubscribe(HighlightSelectedPage);
+            DataClass.GetInstance.user.PropertyChanged -= OnUserPropertyChanged;
+            DataClass.GetInstance.PropertyChanged -= DataClass_PropertyChanged;
+        }
+
         private void OnUserPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // nameof gives only the member name, so this matches "name" and "image".
@@ -134,10 +141,12 @@ namespace DorriFen.Driver.ViewModels
 
         private void DataClass_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // When the user object is replaced, handlers stay on the old instance; only the menu's
-            // values are re-read here.
+            // When the user object is replaced, the menu's values are re-read and the change
+            // handler follows the new instance.
             if (e.PropertyName.Equals(nameof(DataClass.GetInstance.user)))
             {
+                DataClass.GetInstance.user.PropertyChanged -= OnUserPropertyChanged;
+                DataClass.GetInstance.user.PropertyChanged += OnUserPropertyChanged;
                 name = DataClass.GetInstance.user.name;
                 image = DataClass.GetInstance.user.image;
                 plate_number = DataClass.GetInstance.user.plate_number;

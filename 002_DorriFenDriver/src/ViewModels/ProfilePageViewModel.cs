@@ -191,7 +191,7 @@ namespace DorriFen.Driver.ViewModels
                     imageFile = await _mediaHelper.TakePhotoAsync(new StoreCameraMediaOptions()
                     {
                         Directory = "PFL",
-                        Name = string.Format("{0}.jpg", DateTime.UtcNow),
+                        Name = string.Format("{0:yyyyMMddHHmmss}.jpg", DateTime.UtcNow),
                         CompressionQuality = 92,
                         MaxWidthHeight = 320,
                         DefaultCamera = CameraDevice.Front,
@@ -223,6 +223,12 @@ namespace DorriFen.Driver.ViewModels
                     // next save send the file as multipart instead of a plain PUT.
                     user.image = this.imageFile.Path;
                     is_image_from_local = true;
+                }
+                else if (is_image_from_local)
+                {
+                    // No file to send: the driver's stored photo shows again.
+                    user.image = dataClass.user.image;
+                    is_image_from_local = false;
                 }
 
             }

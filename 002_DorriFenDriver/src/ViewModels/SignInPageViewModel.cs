@@ -238,6 +238,8 @@ namespace DorriFen.Driver.ViewModels
             // swaps in the error text where it is needed.
             PhoneNumberPlaceholder = "";
             PasswordPlaceholder = "";
+            Is_PhoneNumberError = false;
+            IsPasswordError = false;
 
             if (string.IsNullOrEmpty(PhoneNumber))
             {
@@ -378,7 +380,7 @@ namespace DorriFen.Driver.ViewModels
             else if (wsType == 0)
             {
                 // A failure is shown only when it answers a sign-in request (wsType 0) and has an
-                // error field.
+                // error field; loading stops either way.
                 if (jsonData["error"] != null)
                 {
                     Device.BeginInvokeOnMainThread(() =>
@@ -387,6 +389,10 @@ namespace DorriFen.Driver.ViewModels
                         IsLoading = false;
                         _pageDialogService.DisplayAlertAsync("Sign in Error!", jsonData["error"].ToString(), "Okay");
                     });
+                }
+                else
+                {
+                    Device.BeginInvokeOnMainThread(() => IsLoading = false);
                 }
             }
         }

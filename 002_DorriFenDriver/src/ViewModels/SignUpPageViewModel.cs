@@ -263,6 +263,7 @@ namespace DorriFen.Driver.ViewModels
 
         async void ValidateInputData() {
             bool is_error = false;
+            is_email_error = is_password_error = is_re_pasword_error = is_date_of_birth_error = is_phone_number_error = false;
 
             if (string.IsNullOrEmpty(email)) {
                 is_error = true;

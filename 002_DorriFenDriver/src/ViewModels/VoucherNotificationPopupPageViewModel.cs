@@ -115,9 +115,17 @@ namespace DorriFen.Driver.ViewModels
             OkayCommand = new DelegateCommand(OnOkayCommand);
         }
 
-        void OnOkayCommand()
+        bool isClicked = false;
+
+        async void OnOkayCommand()
         {
-            _navigationService.GoBackAsync();
+            // A second tap while the popup is closing would pop the page beneath it.
+            if (!isClicked)
+            {
+                isClicked = true;
+                await _navigationService.GoBackAsync();
+                isClicked = false;
+            }
         }
 
         public override void OnNavigatingTo(INavigationParameters parameters)

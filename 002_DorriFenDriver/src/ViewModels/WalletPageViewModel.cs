@@ -170,7 +170,7 @@ namespace DorriFen.Driver.ViewModels
             FetchVouchers(0);
 
             // Live pushes add new passenger vouchers without refetching; the handler is attached
-            // for the life of this view model.
+            // for the life of this view model, until Destroy.
             Faye.Instance.client.MessageReceived += Client_MessageReceived;
         }
 
@@ -190,6 +190,11 @@ namespace DorriFen.Driver.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
+        }
+
+        public override void Destroy()
+        {
+            Faye.Instance.client.MessageReceived -= Client_MessageReceived;
         }
 
         /// <summary>
@@ -218,13 +223,14 @@ namespace DorriFen.Driver.ViewModels
                             {
                                 Voucher __voucher = Newtonsoft.Json.JsonConvert.DeserializeObject<Voucher>(json["params"].ToString());
 
-                                // Read before inserting. If the list was empty, vouchers is
-                                // assigned again so has_voucher and the empty view update.
+                                // Read before inserting. If the active list was shown empty,
+                                // vouchers is assigned again so has_voucher and the empty view
+                                // update.
                                 bool exist = has_voucher;
                                 // New vouchers go to the top of the active list even while the
                                 // claimed tab is shown; only the count is visible then.
                                 vouchersActiveData.Insert(0, __voucher);
-                                if (!exist)
+                                if (!exist && wallet_tab == 0)
                                 {
                                     __voucher = null;
                                     vouchers = vouchersActiveData;
@@ -257,7 +263,7 @@ namespace DorriFen.Driver.ViewModels
                 {
                     IsLoading = true;
 
-                    cts = new CancellationTokenSource();
+                    var source = cts = new CancellationTokenSource();
                     try
                     {
                         _restService.SetDelegate(this);
@@ -271,7 +277,7 @@ namespace DorriFen.Driver.ViewModels
                         string __url = $"{Constants.ROOT_URL}{Constants.VOUCHERS_URL}{Constants.TRANSFER_VOUCHER_URL}";
                         // Request type 3 brings the reply to ReceiveJSONData case 3, which shows
                         // the verify popup.
-                        await _restService.PostRequestAsync(__url, json, cts.Token, 3, 100);
+                        await _restService.PostRequestAsync(__url, json, source.Token, 3, 100);
                     }
                     catch (OperationCanceledException e)
                     {
@@ -386,7 +392,7 @@ namespace DorriFen.Driver.ViewModels
                     {
                         IsLoading = true;
 
-                        cts = new CancellationTokenSource();
+                        var source = cts = new CancellationTokenSource();
                         try
                         {
                             _restService.SetDelegate(this);
@@ -399,7 +405,7 @@ namespace DorriFen.Driver.ViewModels
                             string __url = $"{Constants.ROOT_URL}{Constants.VOUCHERS_URL}{Constants.CHECKOUT_VOUCHERS_URL}";
                             // Request type 2; the result popup is opened from ReceiveJSONData or
                             // ReceiveTimeoutError.
-                            await _restService.PostRequestAsync(__url, json, cts.Token, 2, 100);
+                            await _restService.PostRequestAsync(__url, json, source.Token, 2, 100);
                         }
                         catch (OperationCanceledException e)
                         {
@@ -458,7 +464,7 @@ namespace DorriFen.Driver.ViewModels
             Task.Run(async () =>
             {
                 IsLoading = true;
-                cts = new CancellationTokenSource();
+                var source = cts = new CancellationTokenSource();
                 try
                 {
                     is_voucher_loading = true;
@@ -466,7 +472,7 @@ namespace DorriFen.Driver.ViewModels
                     _restService.SetDelegate(this);
 
                     string __url = $"{Constants.ROOT_URL}{Constants.VOUCHERS_URL}?{Constants.FORDRIVER_PARAMS}&{Constants.ACCESS_TOKEN}&is_paid={is_paid}";
-                    await _restService.GetRequest(__url, cts.Token, is_paid);
+                    await _restService.GetRequest(__url, source.Token, is_paid);
                 }
                 catch (OperationCanceledException e)
                 {
@@ -495,7 +501,7 @@ namespace DorriFen.Driver.ViewModels
             {
                 Task.Run(async () =>
                 {
-                    cts = new CancellationTokenSource();
+                    var source = cts = new CancellationTokenSource();
                     try
                     {
                         switch (wallet_tab)
@@ -510,7 +516,7 @@ namespace DorriFen.Driver.ViewModels
                                     string __url = $"{vouchersActivePagination.url}&{Constants.ACCESS_TOKEN}";
                                     // Types 10 and 11 append to the active and claimed lists
                                     // instead of replacing them.
-                                    await _restService.GetRequest(__url, cts.Token, 10);
+                                    await _restService.GetRequest(__url, source.Token, 10);
                                 }
                                 break;
 
@@ -521,7 +527,7 @@ namespace DorriFen.Driver.ViewModels
                                     _restService.SetDelegate(this);
 
                                     string __url = $"{vouchersClaimedPagination.url}&{Constants.ACCESS_TOKEN}";
-                                    await _restService.GetRequest(__url, cts.Token, 11);
+                                    await _restService.GetRequest(__url, source.Token, 11);
                                 }
                                 break;
                         }
@@ -585,9 +591,13 @@ namespace DorriFen.Driver.ViewModels
                             {
                                 var __data = JsonConvert.DeserializeObject<ObservableCollection<Voucher>>(jsonData["vouchers"].ToString());
                                 // The fetched page replaces the collection object, so rows pushed
-                                // in earlier are dropped and the binding is re-pointed.
+                                // in earlier are dropped and the binding is re-pointed while the
+                                // active tab is shown.
                                 vouchersActiveData = __data;
-                                vouchers = vouchersActiveData;
+                                if (wallet_tab == 0)
+                                {
+                                    vouchers = vouchersActiveData;
+                                }
                             }
 
                             if (jsonData["pagination"] != null)
@@ -608,7 +618,10 @@ namespace DorriFen.Driver.ViewModels
                             {
                                 var __data = JsonConvert.DeserializeObject<ObservableCollection<Voucher>>(jsonData["vouchers"].ToString());
                                 vouchersClaimedData = __data;
-                                vouchers = vouchersClaimedData;
+                                if (wallet_tab == 1)
+                                {
+                                    vouchers = vouchersClaimedData;
+                                }
                             }
 
                             if (jsonData["pagination"] != null)
@@ -750,6 +763,19 @@ namespace DorriFen.Driver.ViewModels
                         ShowCheckVoucherMessage(false);
                         IsLoading = false;
                         break;
+
+                    default:
+                        // A failed list or page fetch ends loading and shows its error.
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            is_voucher_loading = false;
+                            IsLoading = false;
+                            if (jsonData["error"] != null)
+                            {
+                                _pageDialogService.DisplayAlertAsync("Error!", jsonData["error"].ToString(), "Okay");
+                            }
+                        });
+                        break;
                 }
             }
         }
@@ -796,6 +822,7 @@ namespace DorriFen.Driver.ViewModels
 
             // Cleared for every type so the loading indicator never stays on after a timeout.
             is_voucher_loading = false;
+            IsLoading = false;
         }
     }
 }

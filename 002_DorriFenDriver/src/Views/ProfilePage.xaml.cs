@@ -374,6 +374,7 @@ namespace DorriFen.Driver.Views
             label4.SetValue(View.HorizontalOptionsProperty, LayoutOptions.Fill);
             label4.SetValue(View.VerticalOptionsProperty, LayoutOptions.Fill);
             label4.SetValue(VisualElement.BackgroundColorProperty, Color.Transparent);
+            label4.SetValue(VisualElement.InputTransparentProperty, true);
             label4.Triggers.Add(new DataTrigger(typeof(Label))
             {
                 Value = "true",
