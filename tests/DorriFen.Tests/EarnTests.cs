@@ -4,6 +4,7 @@ using System.Net.Http;
 using Android.App;
 using DorriFen.Device;
 using DorriFen.Driver;
+using DorriFen.Driver.ViewModels;
 using DorriFen.Driver.Views;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -53,6 +54,18 @@ namespace DorriFen.Tests
             Assert.Contains("Pilot Bonus", screen);
             Assert.Contains("[ Watched ]", screen);
             Assert.Equal("Watched", ServerStatus("Lechon Treats"));
+        }
+
+        [Fact]
+        public void ACategoryTappedListsOnlyItsAds()
+        {
+            using var phone = new Phone();
+            OpenLocalAds(phone);
+            var viewModel = (GetRewardsPageViewModel)Screen.TopPage.BindingContext;
+            Assert.Equal(new[] { "All", "Food", "Travel" }, viewModel.categories.Select(c => c.name));
+            viewModel.CategoryItemTappedCommand.Execute(viewModel.categories.Last());
+            Assert.True(MainLoop.RunUntil(() => viewModel.ads.Count == 1, TimeSpan.FromSeconds(5)));
+            Assert.DoesNotContain("Lechon Treats", phone.Do("screen"));
         }
 
         [Fact]

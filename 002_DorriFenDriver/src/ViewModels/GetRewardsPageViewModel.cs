@@ -531,7 +531,7 @@ namespace DorriFen.Driver.ViewModels
             // Starts from the cached balance until a credit reply updates it.
             Credits = DataClass.GetInstance.credits;
 
-            GetData();
+            GetCategories();
 
             earnTapTimer.Elapsed += EarnTapTimer_Elapsed;
 
@@ -550,13 +550,13 @@ namespace DorriFen.Driver.ViewModels
                 {
                     IsLoading = true;
 
-                    cts = new CancellationTokenSource();
+                    var tokenSource = cts = new CancellationTokenSource();
                     _restService.SetDelegate(this);
 
                     String url = string.Format(string.Format("{0}{1}{2}?access_token={3}", Constants.ROOT_URL, Constants.ADS_URL, Constants.CATEGORIES_URL, DataClass.GetInstance.token), new object[] { });
 
                     await _restService.GetRequest(url,
-                        cts.Token,
+                        tokenSource.Token,
                         0, null, 100);
 
                 }
@@ -932,24 +932,25 @@ namespace DorriFen.Driver.ViewModels
         }
 
         /// <summary>
-        /// Each request replaces the shared cts and clears it when done. A new request started
-        /// meanwhile replaces the token source of the one still running.
+        /// Each request replaces the shared cts and clears it when done, but reads its token from
+        /// its own source, so a request finishing meanwhile cannot take it away. Category id 0
+        /// asks for every ad.
         /// </summary>
         private void GetData(int id = 0)
         {
             App.Log("Getting Data", "GetData");
             Task.Run(async () =>
                 {
-                    cts = new CancellationTokenSource();
+                    var tokenSource = cts = new CancellationTokenSource();
                     try
                     {
                         IsLoading = true;
 
-                        String filter = String.Format("{0}{1}/{2}{3}?access_token={4}&for_driver=1", Constants.ROOT_URL, Constants.DRIVERS_URL, DataClass.GetInstance.user.id, Constants.FETCH_ADS, DataClass.GetInstance.token);
+                        String filter = String.Format("{0}{1}/{2}{3}?access_token={4}&for_driver=1&category_id={5}", Constants.ROOT_URL, Constants.DRIVERS_URL, DataClass.GetInstance.user.id, Constants.FETCH_ADS, DataClass.GetInstance.token, id);
                         App.Log("url: " + filter.Split('?')[0], "GetData");
                         // The integer 1 is the wsType passed back to ReceiveJSONData.
                         await _restService.GetRequest(filter,
-                                cts.Token,
+                                tokenSource.Token,
                                 1, null, 100);
 
                     }
@@ -978,7 +979,7 @@ namespace DorriFen.Driver.ViewModels
         {
             Task.Run(async () =>
                 {
-                    cts = new CancellationTokenSource();
+                    var tokenSource = cts = new CancellationTokenSource();
                     try
                     {
                         IsLoading = true;
@@ -996,7 +997,7 @@ namespace DorriFen.Driver.ViewModels
 
                         await _restService.PostRequestAsync(url,
                                 data,
-                                cts.Token,
+                                tokenSource.Token,
                                3, 100);
 
                     }
