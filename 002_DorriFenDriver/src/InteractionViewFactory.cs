@@ -83,7 +83,9 @@ namespace DorriFen.Driver
 
             App.Log("PLAY :TIMER INITS", "CreateWithTimer");
             StartTimerToShowInteraction();
-            // StopWithTimer removes these handlers, so every start must add them again.
+            // StopWithTimer removes these handlers, so every start must add them again. The hide
+            // handler is removed first, since the hide handler itself may have added it back.
+            toHideInteractionTimer.Elapsed -= ToHideInteractionTimer_Elapsed;
             toHideInteractionTimer.Elapsed += ToHideInteractionTimer_Elapsed;
 
             if (_interactionCompletedHandler != null)
@@ -110,6 +112,10 @@ namespace DorriFen.Driver
 
             if (toHideInteractionTimer != null)
                 toHideInteractionTimer.Stop();
+
+            // Before the first CreateWithTimer there are no timers, and so no handlers to remove.
+            if (toShowInteractionTimer == null)
+                return;
 
             App.Log("PLAY :DELEGATES REMOVED", "StopWithTimer");
             toShowInteractionTimer.Elapsed -= ToShowInteractionTimer_Elapsed;
@@ -167,12 +173,15 @@ namespace DorriFen.Driver
         }
 
         /// <summary>
-        /// Set resets the shared view before it is added to the parent again.
+        /// Set resets the shared view before it is added to the parent again. Set also clears the
+        /// completion handlers, so they are added again here.
         /// </summary>
         static void ShowInteraction()
         {
             App.Log("PLAY :INTERACTION SHOWED", "ShowInteraction");
             videoInteraction.Set();
+            videoInteraction.InteractionCompleted += _interactionCompletedHandler;
+            videoInteraction.InteractionCompleted += VideoInteraction_InteractionCompleted;
             _parent.Children.Add(videoInteraction);
 
             _InteractionShowed.Invoke(videoInteraction.GestureType);
@@ -207,6 +216,8 @@ namespace DorriFen.Driver
                 toShowInteractionTimer.Stop();
             }
 
+            // A stopped run keeps its handler, so it is removed before adding one for this run.
+            toShowInteractionTimer.Elapsed -= ToShowInteractionTimer_Elapsed;
             toShowInteractionTimer.Elapsed += ToShowInteractionTimer_Elapsed;
             // Picks a new delay each cycle. For example, with secTimerToShow = 20 the delay is
             // between 5 and 19, since the upper bound is exclusive.

@@ -5,7 +5,7 @@ namespace DorriFen.Driver
 {
     /// <summary>
     /// Repeating timer that counts 100 ms ticks and raises Elapsed each time the tick count reaches
-    /// a multiple of the interval.
+    /// a multiple of the interval. Each start ends the loop of the one before.
     /// </summary>
     public class Timer
     {
@@ -14,6 +14,8 @@ namespace DorriFen.Driver
         private int seconds;
 
         private bool _isRunning;
+
+        private int _run;
 
         public int WaitTime
         {
@@ -41,6 +43,7 @@ namespace DorriFen.Driver
 
         public async void Start(int time = 0)
         {
+            var run = ++_run;
             seconds = 0;
             IsRunning = true;
 
@@ -48,7 +51,7 @@ namespace DorriFen.Driver
             // Converts seconds to 100 ms ticks, so 3 seconds becomes 30 ticks; checked throws on
             // overflow.
             waitTime = checked(waitTime * 10);
-            while (IsRunning)
+            while (IsRunning && run == _run)
             {
                 // Skips tick zero so Elapsed first fires after one full interval, not at start.
                 if (seconds != 0 && seconds % waitTime == 0)
@@ -63,13 +66,14 @@ namespace DorriFen.Driver
 
         public async void StartMilli(int timeMilli)
         {
+            var run = ++_run;
             seconds = 0;
             IsRunning = true;
 
             // Integer division: 250 ms becomes 2 ticks, and anything under 100 ms gives zero,
             // making the modulo throw.
             var waitTime = timeMilli / 100;
-            while (IsRunning)
+            while (IsRunning && run == _run)
             {
                 if (seconds != 0 && seconds % waitTime == 0)
                 {

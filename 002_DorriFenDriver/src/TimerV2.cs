@@ -44,6 +44,8 @@ namespace DorriFen.Driver
 
         public void Start(int timeSec = 0)
         {
+            // A run still going ends without raising Elapsed, before this run sets the flag.
+            Stop();
             seconds = 0;
             IsRunning = true;
 
@@ -75,6 +77,7 @@ namespace DorriFen.Driver
 
             App.Log($"TIMER STARTMILLI: {_timeSec}");
 
+            Stop();
             seconds = 0;
             IsRunning = true;
 

@@ -119,6 +119,7 @@ namespace DorriFen.Driver.Controls
                     break;
                 case 1:
                     SetRow(this, 1);
+                    SetRowSpan(this, 1);
                     Margin = verticalMargin;
                     break;
                 case 2:
@@ -216,10 +217,9 @@ namespace DorriFen.Driver.Controls
             base.OnParentSet();
         }
         /// <summary>
-        /// Removes delegates from a local copy; the caller's event field is a separate variable and
-        /// keeps its subscribers.
+        /// Removes every delegate from the caller's field, which is passed by reference.
         /// </summary>
-        void RemoveSubcribs(EventHandler action)
+        void RemoveSubcribs(ref EventHandler action)
         {
             if (action != null)
             {
@@ -362,7 +362,7 @@ namespace DorriFen.Driver.Controls
             // Assumes the parent is a Layout<View>; any other parent type yields null here.
             if (Parent != null)
                 (Parent as Layout<View>).Children.Remove(this);
-            this.RemoveSubcribs(InteractionCompleted);
+            this.RemoveSubcribs(ref InteractionCompleted);
             this.RemoveGestures();
             App.deviceOrientation.RemoveOrientationChangedDelegate(this.HandleOrientationChangedEventHandler);
         }
