@@ -8,7 +8,7 @@ namespace DorriFen.Driver
     /// <summary>
     /// Draws the outline as one dash the length of the whole path. Progress 0 shows the full
     /// outline and Progress 1 shows none. The path and its measure are cached until the next
-    /// nonzero size allocation.
+    /// nonzero size allocation or corner radius change.
     /// </summary>
     public class AdvertisementTimer : SKCanvasView
     {
@@ -39,7 +39,18 @@ namespace DorriFen.Driver
             typeof(Thickness),
             typeof(AdvertisementTimer),
             new Thickness(0.0, 0.0, 0.0, 0.0),
-            BindingMode.OneWay, null, OnProgress_Changed);
+            BindingMode.OneWay, null, OnCornerRadius_Changed);
+
+        /// <summary>
+        /// A new radius drops the cached path, as a new size does, before the repaint.
+        /// </summary>
+        private static void OnCornerRadius_Changed(BindableObject bindable, object oldValue, object newValue)
+        {
+            var view = bindable as AdvertisementTimer;
+            view.sKPath = null;
+            view.sKPathMeasure = null;
+            OnProgress_Changed(bindable, oldValue, newValue);
+        }
 
         public Thickness CornerRadius
         {
@@ -74,6 +85,7 @@ namespace DorriFen.Driver
 
         /// <summary>
         /// Every bindable property here uses this handler, so any change repaints the control.
+        /// CornerRadius reaches it through OnCornerRadius_Changed.
         /// </summary>
         private static void OnProgress_Changed(BindableObject bindable, object oldValue, object newValue)
         {
@@ -112,7 +124,7 @@ namespace DorriFen.Driver
             animationStatus = status;
 
             // Each frame value is rounded to four decimals, so 0.123456 becomes 0.1235. The
-            // completion handler then sets the exact target.
+            // completion handler then sets the exact target, unless the animation was cancelled.
             var animation = new Animation(
                 v => Progress = Math.Round(v, 4),
                 Progress,
@@ -120,11 +132,14 @@ namespace DorriFen.Driver
                 easing
             );
             // A 16 ms rate gives about 60 frames a second, and a repeat callback returning false
-            // runs a single pass. The completion handler does not check the cancelled flag before
-            // setting Progress and raising OnEnded.
+            // runs a single pass. A cancelled animation keeps its progress but still raises
+            // OnEnded, with the status CancelAnimation stored.
             animation.Commit(this, "SkiaProgress", 16, length, easing, (v, c) =>
             {
-                Progress = progress;
+                if (!c)
+                {
+                    Progress = progress;
+                }
                 OnEnded?.Invoke(animationStatus);
             }, () => { return false; });
         }
@@ -179,6 +194,7 @@ namespace DorriFen.Driver
             };
 
             paint.Color = this.StrokeColor.ToSKColor();
+            paint.StrokeWidth = (float)StrokeThickness;
             // The dash and the gap both equal the path length, and the phase skips Progress of it.
             // With Length 1000 and Progress 0.25 the phase is 250, so the first 750 units are
             // drawn and the last 250 are blank. It is rebuilt on every paint because Progress

@@ -48,7 +48,7 @@ namespace DorriFen.Driver
                 case 3:
                     this.VerticalOptions = LayoutOptions.Start;
                     this.HorizontalOptions = LayoutOptions.End;
-                    gestureDirections = new int[] { 2, 3 };
+                    gestureDirections = new int[] { 2, 4 };
                     break;
                 case 4:
                     this.VerticalOptions = LayoutOptions.Center;

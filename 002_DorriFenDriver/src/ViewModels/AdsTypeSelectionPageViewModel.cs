@@ -75,8 +75,7 @@ namespace DorriFen.Driver.ViewModels
             OpenedCommand = new DelegateCommand<EventArgs>(OnOpenedCommand);
             StartedCommand = new DelegateCommand<EventArgs>(OnStartedCommand);
 
-            // The handler is never removed here, so the shared DataClass keeps this view model
-            // alive for as long as it exists.
+            // Removed in Destroy, so the shared DataClass does not keep this view model alive.
             DataClass.GetInstance.PropertyChanged += OnDataClassPropertyChanged;
             // This handler is passed to popups as the "action" parameter, so whatever popup
             // invokes it triggers the "no global ad" error popup.
@@ -99,6 +98,11 @@ namespace DorriFen.Driver.ViewModels
             base.OnNavigatedTo(parameters);
             // Clears the tap guard in case a navigation left it set.
             isClicked = false;
+        }
+        public override void Destroy()
+        {
+            DataClass.GetInstance.PropertyChanged -= OnDataClassPropertyChanged;
+            base.Destroy();
         }
         private void OnDataClassPropertyChanged(object sender, PropertyChangedEventArgs e)
         {

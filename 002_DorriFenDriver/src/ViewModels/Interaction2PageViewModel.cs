@@ -94,8 +94,13 @@ namespace DorriFen.Driver.ViewModels
                 IsReady = true;
                 return new DelegateCommand<object>(async (obj) =>
                 {
-                    // Turns the command's can-execute off while the popup is open, so a second tap
-                    // cannot open another popup.
+                    // The button is never told that can-execute changed, so a second tap while the
+                    // popup is open reaches here and is ignored.
+                    if (!IsReady)
+                    {
+                        return;
+                    }
+                    // Turns the command's can-execute off while the popup is open.
                     IsReady = false;
 
                     var videoPlayer = obj as VideoPlayer;

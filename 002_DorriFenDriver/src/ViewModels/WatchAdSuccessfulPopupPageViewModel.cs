@@ -58,16 +58,18 @@ namespace DorriFen.Driver.ViewModels
         }
 
         /// <summary>
-        /// Sets isClicked but does not check it, so closing also blocks Watch More while the pop is
-        /// in progress.
+        /// Shares isClicked with Watch More, so only one of them pops the page at a time.
         /// </summary>
         private async void OnCloseCommand()
         {
-            isClicked = true;
-            // Short delay of about one frame before popping the page.
-            await Task.Delay(16);
-            await _navigationService.GoBackAsync();
-            isClicked = false;
+            if (!isClicked)
+            {
+                isClicked = true;
+                // Short delay of about one frame before popping the page.
+                await Task.Delay(16);
+                await _navigationService.GoBackAsync();
+                isClicked = false;
+            }
         }
 
         private async void OnWatchMoreCommand()

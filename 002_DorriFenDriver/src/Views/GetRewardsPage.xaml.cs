@@ -123,7 +123,7 @@ namespace DorriFen.Driver.Views
                 lvSelectionBorder.TranslationY = (rewardData.Index - 1) * 66;
                 lvSelectionBorder.HeightRequest = 67;
                 if (Content.IsVisible)
-                    animationTask = Task.Factory.StartNew(async () => {
+                    animationTask = Device.InvokeOnMainThreadAsync(async () => {
                     lvSelectionBorder.TranslationX = (double)rewardData.TransalationValue;
                     await lvSelectionBorder.TranslateTo(0, (rewardData.Index - 1) * 66, 0);
                     // Each selection of the same reward starts its border 25 further along X than
