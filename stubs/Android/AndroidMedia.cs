@@ -33,6 +33,13 @@ namespace Android.Net
     }
 }
 
+namespace Java.Lang
+{
+    public class IllegalStateException : System.Exception
+    {
+    }
+}
+
 namespace Android.Media
 {
     public enum MediaInfo
@@ -169,6 +176,7 @@ namespace Android.Media
         int _position;
         DateTime _startedAt;
         Surface _surface;
+        bool _released;
 
         public event EventHandler Prepared;
         public event EventHandler Completion;
@@ -177,9 +185,9 @@ namespace Android.Media
 
         public int Duration { get; private set; }
 
-        public int CurrentPosition => _playing ? Math.Min(Duration, _position + (int)(DateTime.UtcNow - _startedAt).TotalMilliseconds) : _position;
+        public int CurrentPosition => Alive() && _playing ? Math.Min(Duration, _position + (int)(DateTime.UtcNow - _startedAt).TotalMilliseconds) : _position;
 
-        public bool IsPlaying => _playing;
+        public bool IsPlaying => Alive() && _playing;
 
         internal bool StartWhenPrepared { get; set; }
 
@@ -191,16 +199,19 @@ namespace Android.Media
 
         public void SetDataSource(Context context, Android.Net.Uri uri)
         {
+            Alive();
             _source = uri.ToString();
         }
 
         public void SetDataSource(string path)
         {
+            Alive();
             _source = path;
         }
 
         public void SetSurface(Surface surface)
         {
+            Alive();
             _surface = surface;
         }
 
@@ -210,6 +221,7 @@ namespace Android.Media
 
         public void PrepareAsync()
         {
+            Alive();
             int id = ++_prepareId;
             string source = _source;
             Mp4Header.ReadAsync(source).ContinueWith(t => MainLoop.Post(() =>
@@ -239,6 +251,7 @@ namespace Android.Media
 
         public void Start()
         {
+            Alive();
             if (!_prepared || _playing)
             {
                 return;
@@ -254,6 +267,7 @@ namespace Android.Media
 
         public void Pause()
         {
+            Alive();
             if (_playing)
             {
                 _position = CurrentPosition;
@@ -264,6 +278,7 @@ namespace Android.Media
 
         public void SeekTo(int msec)
         {
+            Alive();
             _position = Math.Max(0, Math.Min(Duration, msec));
             if (_playing)
             {
@@ -273,6 +288,7 @@ namespace Android.Media
 
         public void Stop()
         {
+            Alive();
             _playing = false;
             _prepared = false;
             _position = 0;
@@ -288,10 +304,24 @@ namespace Android.Media
             StartWhenPrepared = false;
         }
 
+        // Android's release() may be called again; any other call on a released player throws.
         public void Release()
         {
-            Reset();
-            _surface = null;
+            if (!_released)
+            {
+                Reset();
+                _surface = null;
+                _released = true;
+            }
+        }
+
+        bool Alive()
+        {
+            if (_released)
+            {
+                throw new Java.Lang.IllegalStateException();
+            }
+            return true;
         }
 
         // Runs the clock from _position: a frame every 40 ms to the surface, and Completion at the end.
