@@ -41,7 +41,7 @@ CustomEntry entry;
 
             if (e.OldElement != null)
             {
-                Element.Focused -= Element_Focused;
+                e.OldElement.Focused -= Element_Focused;
             }
         }
 
@@ -90,17 +90,21 @@ CustomEntry entry;
         }
 
         /// <summary>
-        /// Raises the element's Completed whenever the keyboard action key (such as Done) fires.
+        /// Raises the element's Completed whenever the keyboard action key (such as Done) fires. This
+        /// runs on every property change, so the handler is removed before it is added again.
         /// </summary>
         void InvokeEntryCompleted()
         {
             if (entry != null)
             {
-                Control.EditorAction += (tV, args) =>
-                {
-                    entry.InvokeCompleted();
-                };
+                Control.EditorAction -= Control_EditorAction;
+                Control.EditorAction += Control_EditorAction;
             }
+        }
+
+        void Control_EditorAction(object sender, Android.Widget.TextView.EditorActionEventArgs args)
+        {
+            entry.InvokeCompleted();
         }
 }
 }

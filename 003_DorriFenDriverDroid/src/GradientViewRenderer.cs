@@ -102,19 +102,19 @@ case GradientShapeType.Linear:
 switch (gradientView.GradientFlow)
 {
 case GradientDirection.TopBottom:
-gradient = new GradientDrawable(GradientDrawable.Orientation.LeftRight, androidColors);
+gradient = new GradientDrawable(GradientDrawable.Orientation.TopBottom, androidColors);
 break;
 
 case GradientDirection.BottomTop:
-gradient = new GradientDrawable(GradientDrawable.Orientation.RightLeft, androidColors);
+gradient = new GradientDrawable(GradientDrawable.Orientation.BottomTop, androidColors);
 break;
 
 case GradientDirection.LeftRight:
-gradient = new GradientDrawable(GradientDrawable.Orientation.TopBottom, androidColors);
+gradient = new GradientDrawable(GradientDrawable.Orientation.LeftRight, androidColors);
 
 break;
 case GradientDirection.RightLeft:
-gradient = new GradientDrawable(GradientDrawable.Orientation.BottomTop, androidColors);
+gradient = new GradientDrawable(GradientDrawable.Orientation.RightLeft, androidColors);
 break;
 
 case GradientDirection.TopLeftBottomRight:

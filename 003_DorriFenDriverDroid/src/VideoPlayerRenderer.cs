@@ -33,6 +33,7 @@ bool isVideoDestroyed;
 Context _context;
 
 bool isStop;
+bool isPlayPending;
 
 bool _isCompletionSubscribed;
 FrameLayout _mainFrameLayout;
@@ -106,6 +107,9 @@ videoView.Prepared -= OnVideoViewPrepared;
 if (Element != null)
 {
 Element.UpdateStatus -= OnUpdateStatus;
+Element.PlayRequested -= OnPlayRequested;
+Element.PauseRequested -= OnPauseRequested;
+Element.StopRequested -= OnStopRequested;
 }
 
 base.Dispose(disposing);
@@ -124,6 +128,8 @@ base.OnElementPropertyChanged(sender, args);
 if (args.PropertyName == VideoPlayer.AreTransportControlsEnabledProperty.PropertyName)
 {
 System.Console.WriteLine("[PROPERTY CHANGED] AreTransportControlsEnabledProperty");
+// The controller belongs to the VideoView; the TextureView path has none.
+if (IsVideoView)
 SetAreTransportControlsEnabled();
 }
 else if (args.PropertyName == VideoPlayer.SourceProperty.PropertyName)
@@ -137,7 +143,9 @@ SetSource();
 else
 {
 // A new source marks the element not ready until the player's Prepared handler sets it again.
+// It is prepared afresh, so a stop before it needs no second preparation.
 Element.IsVideoReady = false;
+isStop = false;
 PlayVideo();
 }
 }
@@ -293,6 +301,15 @@ System.Console.WriteLine($"SeekTo: {Element.Source.GetType().ToString()} ");
 
 System.Console.WriteLine($"SeekTo: {Element.Position.Milliseconds} {Element.Position.TotalMilliseconds} {Element.Position.Seconds} {Element.Position.TotalSeconds} ");
 
+// A stopped player must be prepared again before it can start; the Prepared handler then starts it.
+if (isStop)
+{
+isStop = false;
+isPlayPending = true;
+PlayVideo();
+return;
+}
+
 // Starts first, then seeks, so playback resumes from the bound Position.
 TVVideoPlayer.Start();
 
@@ -326,7 +343,7 @@ else
 
 if (MainActivity.IsPlaying)
 {
-if (TVVideoPlayer != null || Element != null || !isVideoDestroyed)
+if (_videoPlayer != null && Element != null && !isVideoDestroyed)
 {
 ((IElementController)Element).SetValueFromRenderer(VideoPlayer.PositionProperty, new TimeSpan());
 
@@ -340,8 +357,8 @@ TVVideoPlayer.Stop();
 
 
 /// <summary>
-/// Creates the MediaPlayer on first access and wires its events only then. The flag keeps
-/// Completion from being added twice across element changes.
+/// Creates the MediaPlayer on first access, and again after RemoveVideo released it, and wires its
+/// events only then. The flag keeps Completion from being added twice across element changes.
 /// </summary>
 internal MediaPlayer TVVideoPlayer
 {
@@ -375,7 +392,7 @@ break;
 };
 
 // Marks the element ready, shows the texture (it starts Gone), and sets Duration and Ready. It
-// raises VideoReady before AutoPlay starts playback.
+// raises VideoReady before AutoPlay, or a play requested after a stop, starts playback.
 _videoPlayer.Prepared += (sender, args) =>
 {
 Console.WriteLine($"ISPREPARED");
@@ -392,8 +409,9 @@ isPrepared = true;
 
 Element.InvokeVideoReady();
 
-if (Element.AutoPlay)
+if (Element.AutoPlay || isPlayPending)
 {
+isPlayPending = false;
 if(_videoPlayer != null)
 _videoPlayer.Start();
 }
@@ -491,9 +509,15 @@ void Player_Completion(object sender, EventArgs e)
 }
 #endregion
 
+/// <summary>
+/// A released player cannot be used again, so the field is cleared and the next access creates a
+/// new one.
+/// </summary>
 void RemoveVideo()
 {
 TVVideoPlayer.Release();
+_videoPlayer = null;
+_isCompletionSubscribed = false;
 }
 
 void PlayVideo()
@@ -564,9 +588,9 @@ var textureView = (_mainVideoView as TextureView);
 int viewWidth = controlView.Width;
 int viewHeight = controlView.Height;
 
-// Scales to the view width when the video is wider than the view, otherwise to the view height.
-// The one factor is used for both axes.
-float scaleX = videoWidth > viewWidth ? ((float)viewWidth / (float)videoWidth) : ((float)viewHeight / (float)videoHeight);
+// Takes the smaller of the width and height factors, so the whole video fits the view. The one
+// factor is used for both axes.
+float scaleX = Math.Min((float)viewWidth / (float)videoWidth, (float)viewHeight / (float)videoHeight);
 
 int newVideoWidth = (int)(videoWidth * scaleX);
 int newVideoHeight = (int)(videoHeight * scaleX);
@@ -589,11 +613,12 @@ textureView.SetTransform(matrix);
 public void OnSurfaceTextureAvailable(SurfaceTexture surface, int width, int height)
 {
 Console.WriteLine("Surface.TextureAvailable");
+isVideoDestroyed = false;
 TVVideoPlayer.SetSurface(new Surface(surface));
 }
 
 /// <summary>
-/// Returning false tells TextureView not to release the SurfaceTexture itself.
+/// Returning true lets TextureView release the SurfaceTexture, which nothing here keeps.
 /// </summary>
 public bool OnSurfaceTextureDestroyed(SurfaceTexture surface)
 {
@@ -602,7 +627,7 @@ isVideoDestroyed = true;
 
 Console.WriteLine("Surface.TextureDestroyed");
 RemoveVideo();
-return false;
+return true;
 }
 
 public void OnSurfaceTextureSizeChanged(SurfaceTexture surface, int width, int height)

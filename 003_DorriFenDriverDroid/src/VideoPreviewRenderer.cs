@@ -88,6 +88,9 @@ namespace DorriFen.Driver.Droid
 				mediaMetadataRetriever = new MediaMetadataRetriever();
 				// An empty header dictionary is passed for the (url, headers) overload.
 				await mediaMetadataRetriever.SetDataSourceAsync(url, new Dictionary<string, string>());
+				// A newer source has started its own load, and its values win.
+				if (url != this._element.VideoSource)
+					return;
 				string duration = mediaMetadataRetriever.ExtractMetadata(MetadataKey.Duration);
 				this._element.Duration = this.GetDuration(duration);
 				// 100 is a time in microseconds; ClosestSync takes the nearest key frame, which is
@@ -95,11 +98,17 @@ namespace DorriFen.Driver.Droid
 				Bitmap bitmap = mediaMetadataRetriever.GetFrameAtTime(100L, Option.ClosestSync);
 				MemoryStream mem = new MemoryStream();
 				await bitmap.CompressAsync(Bitmap.CompressFormat.Png, 80, (Stream)mem);
+				if (url != this._element.VideoSource)
+				{
+					bitmap.Dispose();
+					return;
+				}
 				// Rewinds the stream so that the image source reads the PNG from the start.
 				mem.Seek(0L, SeekOrigin.Begin);
-				// The same stream instance is returned on every call, so it must stay at position
-				// 0.
-				this._element.Thumbnail = ImageSource.FromStream((Func<Stream>)(() => (Stream)mem));
+				// Each load gets its own stream over the PNG bytes, since a loader reads and closes
+				// the stream it is given.
+				byte[] png = mem.ToArray();
+				this._element.Thumbnail = ImageSource.FromStream((Func<Stream>)(() => (Stream)new MemoryStream(png)));
 				this._imageView.SetImageBitmap(bitmap);
 				// The element is sized to the frame's pixel size, for example 1280 by 720.
 				this._element.WidthRequest = (double)bitmap.Width;
@@ -110,6 +119,7 @@ namespace DorriFen.Driver.Droid
 			}
 			catch (Exception ex)
 			{
+				App.Log(ex.Message, "RetrieveVideoThumbnail");
 			}
 			finally
 			{

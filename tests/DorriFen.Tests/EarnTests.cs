@@ -71,6 +71,36 @@ namespace DorriFen.Tests
         }
 
         [Fact]
+        public void AnAdStoppedByInfoPlaysAgainOnPlay()
+        {
+            using var phone = new Phone();
+            OpenLocalAds(phone);
+            phone.Do("tap Lechon Treats");
+            var video = (VideoPlayer)Screen.Find(Screen.TopPage, "videoPlayer");
+            phone.Do("wait 1");
+            phone.Do("tap Info");
+            Assert.DoesNotContain("playing", phone.Do("back"));
+            video.Play();
+            Assert.Contains("ad1.mp4 playing 0:0", phone.Do("wait 1"));
+        }
+
+        [Fact]
+        public void AnAdsPlayerTakesStopAfterItsPageIsGone()
+        {
+            using var phone = new Phone();
+            OpenLocalAds(phone);
+            phone.Do("tap Lechon Treats");
+            var video = (VideoPlayer)Screen.Find(Screen.TopPage, "videoPlayer");
+            // Two quick taps on Earn go back a page.
+            Screen.Tap(Screen.TopPage, "Earn");
+            Screen.Tap(Screen.TopPage, "Earn");
+            phone.Do("wait 1");
+            Assert.IsType<AdsTypeSelectionPage>(Screen.TopPage);
+            // Prism tells a page it was left after popping it, and the page then stops its ad.
+            video.Stop();
+        }
+
+        [Fact]
         public void MissedPromptEndsTheAdWithoutCreditUntilATapPlaysItAgain()
         {
             using var phone = new Phone();

@@ -1,8 +1,13 @@
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using Android.App;
+using Android.Graphics.Drawables;
+using Android.Views.InputMethods;
 using DorriFen.Device;
 using DorriFen.Driver;
 using DorriFen.Driver.Views;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace DorriFen.Tests
@@ -27,6 +32,27 @@ namespace DorriFen.Tests
             {
                 Assert.IsType<GetAddressPage>(Screen.TopPage);
             }
+        }
+
+        [Fact]
+        public void TheKeyboardsNextKeyCompletesTheTypedPhoneNumberOnce()
+        {
+            using var phone = new Phone();
+            phone.Do("type phoneNumberEntry 09171234567");
+            var entry = (CustomEntry)Screen.Find(Screen.TopPage, "phoneNumberEntry");
+            var completed = 0;
+            entry.Completed += (s, e) => completed++;
+            ((EntryRenderer)ActivityHost.GetRenderer(entry)).Control.OnEditorAction(ImeAction.Next);
+            Assert.Equal(1, completed);
+        }
+
+        [Fact]
+        public void TheFieldSeparatorsFadeFromLeftToRight()
+        {
+            using var phone = new Phone();
+            var separator = Screen.TopPage.Descendants().OfType<GradientView>().First();
+            var gradient = (GradientDrawable)((ViewRenderer<GradientView, Android.Views.View>)ActivityHost.GetRenderer(separator)).Control.Background;
+            Assert.Same(GradientDrawable.Orientation.LeftRight, gradient.GradientOrientation);
         }
 
         [Fact]

@@ -22,8 +22,8 @@ namespace DorriFen.Driver.Droid.DependencyServices
 			}
 			else
 			{
-				// Stops the current sound before a new one starts. The old player is replaced
-				// without being released.
+				// Stops the current sound before a new one starts. The old player is released
+				// before a new one replaces it.
 				if (this.player != null && this.player.IsPlaying)
 				{
 					this.player.Stop();
@@ -33,9 +33,11 @@ namespace DorriFen.Driver.Droid.DependencyServices
 				switch (type)
 				{
 					case 1:
+						this.player?.Release();
 						this.player = MediaPlayer.Create(Android.App.Application.Context, DorriFen.Driver.Droid.Resource.Raw.Notification_1);
 						break;
 					case 2:
+						this.player?.Release();
 						this.player = MediaPlayer.Create(Android.App.Application.Context, DorriFen.Driver.Droid.Resource.Raw.Notification_2);
 						break;
 				}

@@ -30,17 +30,17 @@ namespace DorriFen.Driver.Droid.Renderers
 		{
 			base.OnElementPropertyChanged(sender, e);
 			CustomLabel clabel = (CustomLabel)Element;
-			// Estimates how many lines fit, as height divided by (text size plus line height). For
-			// example, 300 / (20 + 10) gives 10.
-			double lines = clabel.Height / (Control.TextSize + clabel.LineHeight);
+			// Estimates how many lines fit, as the height in pixels divided by the text size in
+			// pixels times the line height multiplier (1 when unset). For example, 100 at density 3
+			// over 20 px at 1.5 gives 10.
+			double lines = clabel.Height * Resources.DisplayMetrics.Density / (Control.TextSize * (clabel.LineHeight > 0 ? clabel.LineHeight : 1));
 
 			System.Console.WriteLine("Element property change: {0} {1} {2}", e.PropertyName, (int)(lines * 3), lines);
 			if (e.PropertyName == "Height")
 			{
 				System.Console.WriteLine("Element property change: {0} {1} {2}", e.PropertyName, (int)(lines * 3), lines);
-				// The stored value is three times the estimate and is truncated, so 10 lines gives
-				// 30.
-				clabel.Lines = (int)(lines * 3);
+				// The stored value is the estimate truncated, so 10.6 lines gives 10.
+				clabel.Lines = (int)lines;
 			}
 		}
 	}
