@@ -34,5 +34,19 @@ namespace DorriFen.Tests
             Assert.Contains("entry : Maria S. Santos", screen);
             Assert.EndsWith("/media/people/purple.jpg", DataClass.GetInstance.user.image);
         }
+
+        [Fact]
+        public void AddressSearchWaitsThreeSecondsAfterTheLastKeystroke()
+        {
+            using var phone = new Phone();
+            phone.SignIn("driver123");
+            phone.Do("open ProfilePage");
+            phone.Do("tap EditIcon");
+            phone.Do("tap Fuente Osmeña Circle, Cebu City");
+            phone.Do("type entry Ayala");
+            phone.Do("type entry Ayala Center");
+            Assert.DoesNotContain("Ayala Center Cebu", phone.Do("wait 1.5"));
+            Assert.Contains("Ayala Center Cebu", phone.Do("wait 3"));
+        }
     }
 }
